@@ -1,0 +1,9 @@
+/*
+ * Attribute class with no members, derived from BaseAttribute.
+ */
+namespace ETModel
+{
+    public class UnitComponentAttribute: BaseAttribute
+    {
+    }
+}
