@@ -201,5 +201,22 @@ namespace ETModel
 
         public int PttMicVolume { get; set; }
         public int PttSpeakerVolume { get; set; }
+
+        public int SetMaxMessageLength(int msTime) => 0;
+        public int StartRecordingWithStreamingRecognition(string fileDir) => 0;
+        public int StartRecordingWithStreamingRecognition(string filePath, string speechLanguage, string translateLanguage) => 0;
+        public int StartRecording(string fileDir) => 0;
+        public ETTask<RecordFile> StopRecording() => ETTask.FromResult(new RecordFile());
+        public int PauseRecording() => 0;
+        public int ResumeRecording() => 0;
+        public int CancelRecording() => 0;
+        public int GetPttMicLevel() => 0;
+        public ETTask<int> PlayRecordedFile(string filePath, VoiceChatComponent.VoiceTypes voiceType) => ETTask.FromResult(0);
+        public int StopPlayFile() => 0;
+        public int GetFileSize(string filePath) => 0;
+        public int GetVoiceFileDuration(string filePath) => 0;
+        public ETTask<RecordFileWithId> UploadRecordedFile(string filePath) => ETTask.FromResult(new RecordFileWithId { filePath = filePath });
+        public ETTask<RecordFileWithId> DownloadRecordedFile(string fileID, string downloadFilePath) => ETTask.FromResult(new RecordFileWithId { fileId = fileID, filePath = downloadFilePath });
+        public ETTask<RecordText> SpeechToText(string fileID, string speechLanguage, string translatelanguage) => ETTask.FromResult(new RecordText { fileId = fileID });
     }
 }

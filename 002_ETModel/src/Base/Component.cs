@@ -1,0 +1,44 @@
+/*
+ * Base of every framework object. A component gets an instance id when it is created, may hang
+ * under a parent entity, and on Dispose runs its destroy systems and leaves its parent.
+ */
+using System;
+
+namespace ETModel
+{
+    public abstract class Component : IDisposable
+    {
+        public long InstanceId { get; protected set; }
+        public bool IsFromPool { get; set; }
+        public bool IsDisposed => this.InstanceId == 0;
+        public Component Parent { get; set; }
+        public Entity Entity => this.Parent as Entity;
+
+        protected Component()
+        {
+            this.InstanceId = IdGenerater.GenerateInstanceId();
+            Game.EventSystem.Add(this);
+        }
+
+        public T GetParent<T>() where T : Component => this.Parent as T;
+
+        public virtual void Dispose()
+        {
+            if (this.IsDisposed)
+            {
+                return;
+            }
+            Game.EventSystem.Destroy(this);
+            Game.EventSystem.Remove(this.InstanceId);
+            this.InstanceId = 0;
+            (this.Parent as Entity)?.Detach(this);
+        }
+    }
+
+    public static class IdGenerater
+    {
+        private static long instanceId;
+
+        public static long GenerateInstanceId() => System.Threading.Interlocked.Increment(ref instanceId);
+    }
+}
