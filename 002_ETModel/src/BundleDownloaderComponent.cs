@@ -8,11 +8,6 @@ using UnityEngine.Networking;
 using FairyGUI;
 namespace ETModel
 {
-	public class HttpReqInitConfigNew
-	{
-		public HttpReqInitConfig data = new HttpReqInitConfig();
-		public int versionNum = 0;
-	}
 	/// <summary>
 	/// 下载组件
 	/// </summary>

@@ -47,7 +47,8 @@ namespace ETModel
 	{
 		public int code;
 		public string message;
-		public HttpReqInitConfig data;
+		public HttpReqInitConfig data = new HttpReqInitConfig();
+		public int versionNum = 0;
 	}
 
 

@@ -100,7 +100,7 @@ namespace UnityEngine.Networking
                 }
                 else
                 {
-                    if (this.timeout > 0) this.cancel.CancelAfter(TimeSpan.FromSeconds(this.timeout));
+                    if (this.timeout > 0 && this.timeout < int.MaxValue / 1000) this.cancel.CancelAfter(TimeSpan.FromSeconds(this.timeout));
                     HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(this.method), this.url);
                     if (this.uploadHandler != null) msg.Content = new ByteArrayContent(this.uploadHandler.data);
                     foreach (var kv in this.requestHeaders)

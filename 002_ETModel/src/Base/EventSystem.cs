@@ -42,6 +42,11 @@ namespace ETModel
 
         public Assembly Get(DLLType dllType) => this.assemblies[dllType];
 
+        public IEnumerable<Type> GetTypes(Type attributeType)
+        {
+            return this.assemblies.Values.SelectMany(a => a.GetTypes()).Where(t => !t.IsAbstract && t.IsDefined(attributeType, false));
+        }
+
         public void RegisterEvent(string eventId, IEvent e)
         {
             if (!this.allEvents.TryGetValue(eventId, out List<IEvent> list))
