@@ -33,6 +33,30 @@ namespace UnityEngine
         public Vector3 position;
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
+        public Transform parent;
+        internal readonly List<Transform> children = new List<Transform>();
+
+        /// <summary>Finds a descendant by a slash-separated path of names, as the scene hierarchy holds them.</summary>
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (string part in path.Split('/'))
+            {
+                t = t?.children.FirstOrDefault(c => c.gameObject.name == part);
+            }
+            return t;
+        }
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta;
+        public Vector2 anchoredPosition;
+    }
+
+    public class Canvas : Behaviour
+    {
+        public bool overrideSorting;
     }
 
     public class Behaviour : Component
@@ -218,5 +242,34 @@ namespace UnityEngine
         }
 
         public static void UnloadAsset(Object asset) { }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public class UnityEvent
+    {
+        private readonly List<Action> listeners = new List<Action>();
+        public void AddListener(Action call) => this.listeners.Add(call);
+        public void RemoveAllListeners() => this.listeners.Clear();
+        public void Invoke() { foreach (Action a in this.listeners.ToArray()) a(); }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Button : Behaviour
+    {
+        public readonly Events.UnityEvent onClick = new Events.UnityEvent();
+    }
+
+    public class Text : Behaviour
+    {
+        public string text;
+    }
+
+    public class RawImage : Behaviour
+    {
+        public Texture texture;
     }
 }

@@ -135,6 +135,33 @@ namespace UnityEngine
             this.width = width; this.height = height; this.format = format;
             this.pixels = new Color32[width * height];
         }
+
+        /// <summary>Takes RGBA rows from the top down, as decoders give them; pixels are kept bottom row first, as Unity keeps them.</summary>
+        internal void SetTopDownRgba(byte[] data, int width, int height)
+        {
+            this.width = width; this.height = height;
+            this.pixels = new Color32[width * height];
+            for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+            {
+                int i = ((height - 1 - y) * width + x) * 4;
+                this.pixels[y * width + x] = new Color32(data[i], data[i + 1], data[i + 2], data[i + 3]);
+            }
+        }
+
+        public bool LoadImage(byte[] data)
+        {
+            try
+            {
+                var image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+                this.SetTopDownRgba(image.Data, image.Width, image.Height);
+                return true;
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
+        }
     }
 
     public class RenderTexture : Texture
