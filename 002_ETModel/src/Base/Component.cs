@@ -6,19 +6,24 @@ using System;
 
 namespace ETModel
 {
-    public abstract class Component : IDisposable
+    public abstract class Component : IDisposable, ILogPropertys
     {
         public long InstanceId { get; protected set; }
         public bool IsFromPool { get; set; }
         public bool IsDisposed => this.InstanceId == 0;
         public Component Parent { get; set; }
         public Entity Entity => this.Parent as Entity;
+        private UnityEngine.GameObject gameObject;
+        /// <summary>The scene object that holds this component's Unity parts, made on first use.</summary>
+        public UnityEngine.GameObject GameObject => this.gameObject ??= new UnityEngine.GameObject(this.GetType().Name);
 
         protected Component()
         {
             this.InstanceId = IdGenerater.GenerateInstanceId();
             Game.EventSystem.Add(this);
         }
+
+        public virtual string GetPropertysStr() => $"InstanceId={this.InstanceId}";
 
         public T GetParent<T>() where T : Component => this.Parent as T;
 
@@ -31,6 +36,7 @@ namespace ETModel
             Game.EventSystem.Destroy(this);
             Game.EventSystem.Remove(this.InstanceId);
             this.InstanceId = 0;
+            if (this.gameObject != null) UnityEngine.Object.Destroy(this.gameObject);
             (this.Parent as Entity)?.Detach(this);
         }
     }
