@@ -35,8 +35,8 @@ namespace ETModel
         public void Awake()
         {
             // Unsubscribing first keeps a repeated Awake from registering the callback twice.
-            UIPackage.UnloadObjectCallback -= this.UnloadPackageResObject;
-            UIPackage.UnloadObjectCallback += this.UnloadPackageResObject;
+            UIPackage.UnloadObjectCallback -= UnloadPackageResObject;
+            UIPackage.UnloadObjectCallback += UnloadPackageResObject;
         }
 
         public UIPackage AddPackage(string packageName)

@@ -31,6 +31,11 @@ namespace ETModel
 		/// Source chosen by the last TranslateUrl call; LoadExternal hands it to GIconManager.
 		/// </summary>
 		private string realUrl;
+
+		/// <summary>
+		/// Runs instead of the default failure display when an external image cannot be loaded.
+		/// </summary>
+		public Action OnLoadExtenerFailHandler;
 		
 		/// <summary>
 		/// 初始化配置文件.

@@ -61,7 +61,7 @@ namespace ETModel
 			else
 			{
 				tex = new Texture2D(1, 1);
-				tex.load(fileName);
+				tex.LoadImage(System.IO.File.ReadAllBytes(fileName));
 			}
 			
 			var tcs = new ETTaskCompletionSource<Texture2D>();

@@ -28,6 +28,8 @@ public static class LogEx
     /// </summary>
     public static void LogInfo(this ILogPropertys logPropertys, string         message, Object context = default) => Log.Info(message, context, logPropertys, StackTraceIgnore);
     public static void LogWarning(this ILogPropertys logPropertys, string      message, Object context = default) => Log.Warning(message, context, logPropertys, StackTraceIgnore);
+    /// <summary>A plain tag stands as the logEx source where no object is at hand.</summary>
+    public static void LogWarning(string tag, string message) => Log.Warning(message, default, tag, StackTraceIgnore);
     public static void LogError(this ILogPropertys logPropertys, string        message, Object context = default) => Log.Error(message, context, logPropertys, StackTraceIgnore);
     /// <summary>
     /// Exception overloads take the exception branch in AddMessage, which always writes through

@@ -28,7 +28,7 @@ namespace FairyGUI
         public KeyCode keyCode;
     }
 
-    public enum KeyCode { None, Return = 13, KeypadEnter = 271 }
+    public enum KeyCode { None, Backspace = 8, Return = 13, KeypadEnter = 271 }
 
     public class EventListener
     {
@@ -42,6 +42,8 @@ namespace FairyGUI
         public void Set(EventCallback0 c) { this.Clear(); this.callback0 = c; }
         public void Set(EventCallback1 c) { this.Clear(); this.callback1 = c; }
         public void Clear() { this.callback0 = null; this.callback1 = null; }
+        public static EventListener operator +(EventListener listener, EventCallback0 c) { listener.Add(c); return listener; }
+        public static EventListener operator -(EventListener listener, EventCallback0 c) { listener.Remove(c); return listener; }
         public void Call(object data = null)
         {
             this.callback0?.Invoke();
@@ -102,6 +104,8 @@ namespace FairyGUI
         public float x, y, alpha = 1, rotation;
         public float width = 100, height = 100;
         public bool visible = true, touchable = true, grayed;
+        public bool enabled { get => this.touchable; set { this.touchable = value; this.grayed = !value; } }
+        public DisplayObject displayObject { get; } = new DisplayObject();
         public object data;
         public GComponent parent { get; internal set; }
         public PackageItem packageItem;
@@ -120,6 +124,12 @@ namespace FairyGUI
         public void SetPosition(float x, float y, float z) { this.x = x; this.y = y; }
         public void Center() { if (GRoot.inst != null) { this.x = (GRoot.inst.width - this.width) / 2; this.y = (GRoot.inst.height - this.height) / 2; } }
         public void MakeFullScreen() => this.SetSize(GRoot.inst.width, GRoot.inst.height);
+        /// <summary>With restraint the gaps UIConfig keeps at the top and bottom stay clear.</summary>
+        public void MakeFullScreen(bool restraint)
+        {
+            this.MakeFullScreen();
+            if (restraint) { this.y = UIConfig.fFullScreenGapTop; this.height -= UIConfig.fFullScreenGapTop + UIConfig.fFullScreenGapBot; }
+        }
         public void RemoveFromParent() => this.parent?.RemoveChild(this);
         public GComponent asCom => this as GComponent;
         public GTextField asTextField => this as GTextField;
@@ -211,9 +221,17 @@ namespace FairyGUI
         protected virtual void AfterConstructFromXML() { }
     }
 
+    /// <summary>The display object behind a GObject: its transform in the scene.</summary>
+    public class DisplayObject
+    {
+        public Transform cachedTransform { get; } = new GameObject("DisplayObject").transform;
+    }
+
+    /// <summary>Scrolls a view of viewHeight over contentHeight; posY stays within the content.</summary>
     public class ScrollPane
     {
-        public float posX, posY;
+        public float posX, posY, viewHeight, contentHeight;
+        public void SetPosY(float value, bool ani = false) => this.posY = Math.Max(0, Math.Min(value, this.contentHeight - this.viewHeight));
         public void ScrollTop() => this.posY = 0;
         public void ScrollBottom() => this.posY = float.MaxValue;
     }
@@ -248,9 +266,15 @@ namespace FairyGUI
         public static float fFullScreenGapBot;
     }
 
+    public class StageCamera : MonoBehaviour
+    {
+        public static Camera main = new GameObject("Stage Camera").AddComponent<Camera>();
+    }
+
     public class Stage
     {
         public static Stage inst { get; } = new Stage();
+        public float soundVolume = 1;
         public EventListener onKeyDown { get; } = new EventListener();
     }
 
@@ -258,7 +282,8 @@ namespace FairyGUI
     {
         private readonly Dictionary<string, string> vars = new Dictionary<string, string>();
         public string template = "";
-        public bool autoSize;
+        public AutoSizeType autoSize;
+        public TextField textField { get; } = new TextField();
         public TextFormat textFormat = new TextFormat();
         public Color color;
         public bool UBBEnabled;
@@ -276,6 +301,14 @@ namespace FairyGUI
             foreach (var kv in this.vars) s = s.Replace("{" + kv.Key + "}", kv.Value).Replace("{" + kv.Key + "=", "{" + kv.Key + "=");
             this.text = s;
         }
+    }
+
+    public enum AutoSizeType { None, Both, Height, Shrink }
+
+    /// <summary>The text's display object; applyEffect gets the vertex colours, four a character.</summary>
+    public class TextField
+    {
+        public Action<IList<Color32>> applyEffect;
     }
 
     public class TextFormat
@@ -329,6 +362,41 @@ namespace FairyGUI
         public Spine.Unity.SkeletonAnimation spineAnimation { get; private set; }
         public Spine.Unity.SkeletonDataAsset DataAsset { get; private set; }
         public Material material;
+        public readonly List<Material> CacheMaterials = new List<Material>();
+        private readonly List<Action> cachedAnimations = new List<Action>();
+        private bool _download;
+        public static Action<GLoader3D, string, bool, int, PlayCompleteCallback> SpinePlay;
+        public static Action<GLoader3D, string[], bool, int, PlayCompleteCallback> SpinePlaySeq;
+
+        /// <summary>True while the skeleton is still downloading; when it ends, the animations asked for meanwhile play.</summary>
+        public bool download
+        {
+            get => this._download;
+            set
+            {
+                this._download = value;
+                if (value) return;
+                Action[] plays = this.cachedAnimations.ToArray();
+                this.cachedAnimations.Clear();
+                foreach (Action play in plays) play();
+            }
+        }
+
+        public void CachedAnimations(string[] names, bool loop, int index, PlayCompleteCallback completeCallback)
+        {
+            this.cachedAnimations.Add(() =>
+            {
+                if (names.Length == 1) SpinePlay(this, names[0], loop, index, completeCallback);
+                else SpinePlaySeq(this, names, loop, index, completeCallback);
+            });
+        }
+
+        public void CacheAllMaterial()
+        {
+            this.CacheMaterials.Clear();
+            if (this.material != null) this.CacheMaterials.Add(this.material);
+            this.CacheMaterials.AddRange(this.spineAnimation.CustomMaterialOverride.Values);
+        }
 
         public void SetSpine(Spine.Unity.SkeletonDataAsset asset, int width, int height, Vector2 anchor)
         {
@@ -419,10 +487,11 @@ namespace FairyGUI
     public static class UIObjectFactory
     {
         private static readonly Dictionary<string, Type> Extensions = new Dictionary<string, Type>();
-        private static Type loaderType = typeof(GLoader);
+        public delegate GLoader GLoaderCreator();
+        private static GLoaderCreator loaderCreator = () => new GLoader();
 
         public static void SetPackageItemExtension(string url, Type type) => Extensions[url] = type;
-        public static void SetLoaderExtension(Type type) => loaderType = type;
+        public static void SetLoaderExtension(GLoaderCreator creator) => loaderCreator = creator;
 
         internal static GObject NewObject(PackageItem item)
         {
@@ -446,7 +515,7 @@ namespace FairyGUI
                 case "label": return new GLabel();
                 case "progressbar": return new GProgressBar();
                 case "list": return new GList();
-                case "loader": return (GObject)Activator.CreateInstance(loaderType);
+                case "loader": return loaderCreator();
                 case "loader3d": return new GLoader3D();
                 default: return new GComponent();
             }
@@ -484,6 +553,18 @@ namespace FairyGUI
             PackagesById[pkg.id] = pkg;
             PackagesByName[pkg.name] = pkg;
             return pkg;
+        }
+
+        /// <summary>Adds a package from Resources: {path}_fui is its description, {path}_{name} its resources.</summary>
+        public static UIPackage AddPackage(string descFilePath)
+        {
+            TextAsset desc = Resources.Load<TextAsset>(descFilePath + "_fui");
+            if (desc == null) throw new Exception("FairyGUI: Cannot load ui package in '" + descFilePath + "'");
+            return AddPackage(desc.bytes, descFilePath, (string pkg, string name, string extension, Type type, out DestroyMethod destroyMethod) =>
+            {
+                destroyMethod = DestroyMethod.Unload;
+                return Resources.Load<UnityEngine.Object>(descFilePath + "_" + name);
+            });
         }
 
         public static void RemovePackage(string packageIdOrName)

@@ -15,7 +15,10 @@ namespace Spine
         public float TrackTime;
         public event AnimationState.TrackEntryDelegate Complete;
         public event AnimationState.TrackEntryDelegate End;
-        internal void FireComplete() { this.Complete?.Invoke(this); this.End?.Invoke(this); }
+        public event AnimationState.TrackEntryDelegate Dispose;
+        public bool IsComplete { get; private set; }
+        internal void FireComplete() { this.IsComplete = true; this.Complete?.Invoke(this); this.End?.Invoke(this); }
+        internal void FireDispose() => this.Dispose?.Invoke(this);
     }
 
     public class Animation
@@ -47,8 +50,15 @@ namespace Spine
         }
 
         public TrackEntry GetCurrent(int trackIndex) => this.tracks.TryGetValue(trackIndex, out List<TrackEntry> list) && list.Count > 0 ? list[0] : null;
-        public void ClearTrack(int trackIndex) => this.tracks.Remove(trackIndex);
-        public void ClearTracks() => this.tracks.Clear();
+        public void ClearTrack(int trackIndex)
+        {
+            if (this.tracks.Remove(trackIndex, out List<TrackEntry> list)) list.ForEach(e => e.FireDispose());
+        }
+
+        public void ClearTracks()
+        {
+            foreach (int index in new List<int>(this.tracks.Keys)) this.ClearTrack(index);
+        }
 
         public void Update()
         {

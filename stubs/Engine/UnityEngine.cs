@@ -34,6 +34,8 @@ namespace UnityEngine
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
         public Transform parent;
+        public Matrix4x4 localToWorldMatrix => new Matrix4x4 { m00 = localScale.x, m11 = localScale.y, m22 = localScale.z, m03 = position.x, m13 = position.y, m23 = position.z, m33 = 1 };
+        public Vector3 TransformPoint(float x, float y, float z) => new Vector3(position.x + x * localScale.x, position.y + y * localScale.y, position.z + z * localScale.z);
         internal readonly List<Transform> children = new List<Transform>();
 
         /// <summary>Finds a descendant by a slash-separated path of names, as the scene hierarchy holds them.</summary>
@@ -203,7 +205,7 @@ namespace UnityEngine
 
     public static class GUIUtility
     {
-        public static string systemCopyBuffer = "";
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     /// <summary>Key/value settings kept in memory for the process, as the player keeps them between runs.</summary>
@@ -220,6 +222,14 @@ namespace UnityEngine
         public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static void Save() { }
+    }
+
+    /// <summary>Public fields to JSON and back, as Unity's serializer does.</summary>
+    public static class JsonUtility
+    {
+        private static readonly System.Text.Json.JsonSerializerOptions Options = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
+        public static string ToJson(object obj) => System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), Options);
+        public static T FromJson<T>(string json) => System.Text.Json.JsonSerializer.Deserialize<T>(json, Options);
     }
 
     public class TextAsset : Object

@@ -16,6 +16,10 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
+        public static Vector2 up => new Vector2(0, 1);
+        public static Vector2 down => new Vector2(0, -1);
+        public static Vector2 left => new Vector2(-1, 0);
+        public static Vector2 right => new Vector2(1, 0);
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public static float SqrMagnitude(Vector2 a) => a.x * a.x + a.y * a.y;
         public void Set(float newX, float newY) { x = newX; y = newY; }
@@ -43,6 +47,13 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z + w * w);
+    }
+
+    /// <summary>A transform matrix; only scale and translation are kept.</summary>
+    public struct Matrix4x4
+    {
+        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
     }
 
     public struct Color
@@ -52,6 +63,20 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
         public static Color black => new Color(0, 0, 0);
         public static Color clear => new Color(0, 0, 0, 0);
+
+        public static Color HSVToRGB(float h, float s, float v)
+        {
+            float i = (float)Math.Floor(h * 6), f = h * 6 - i, p = v * (1 - s), q = v * (1 - f * s), t = v * (1 - (1 - f) * s);
+            switch ((int)i % 6)
+            {
+                case 0: return new Color(v, t, p);
+                case 1: return new Color(q, v, p);
+                case 2: return new Color(p, v, t);
+                case 3: return new Color(p, q, v);
+                case 4: return new Color(t, p, v);
+                default: return new Color(v, p, q);
+            }
+        }
         public static implicit operator Color32(Color c) => new Color32((byte)(c.r * 255), (byte)(c.g * 255), (byte)(c.b * 255), (byte)(c.a * 255));
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     }
@@ -149,6 +174,22 @@ namespace UnityEngine
             }
         }
 
+        public Color32[] GetPixels32(int miplevel = 0) => (Color32[])this.pixels.Clone();
+
+        /// <summary>Writes a block of pixels, bottom row first, at x, y.</summary>
+        public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
+        {
+            for (int row = 0; row < blockHeight; row++)
+            for (int col = 0; col < blockWidth; col++)
+            {
+                if (x + col < this.width && y + row < this.height) this.pixels[(y + row) * this.width + x + col] = colors[row * blockWidth + col];
+            }
+        }
+
+        /// <summary>Reads from the active render target; nothing is rendered here, so the cleared pixels stay.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void Apply() { }
+
         public bool LoadImage(byte[] data)
         {
             try
@@ -172,9 +213,29 @@ namespace UnityEngine
         public static void ReleaseTemporary(RenderTexture rt) { }
     }
 
+    public enum CameraType { Game = 1 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum StereoTargetEyeMask { None = 0 }
+
+    public class WaitForEndOfFrame { }
+
+    public static class LayerMask
+    {
+        private static readonly string[] Layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        public static int NameToLayer(string layerName) => Array.IndexOf(Layers, layerName);
+    }
+
+    /// <summary>A camera holds its settings; the renderer is not rebuilt, so Render draws nothing.</summary>
     public class Camera : Behaviour
     {
         public static Camera main;
+        public float aspect = 1, orthographicSize = 5, nearClipPlane = 0.3f, farClipPlane = 1000;
+        public int cullingMask = -1;
+        public CameraType cameraType = CameraType.Game;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public Color backgroundColor;
+        public bool orthographic, allowHDR, allowMSAA;
+        public StereoTargetEyeMask stereoTargetEye;
         public RenderTexture targetTexture;
         public void Render() { }
     }
@@ -277,12 +338,15 @@ namespace UnityEngine
         public T Call<T>(string method, params object[] args)
         {
             this.Call(method, args);
-            return Returns.TryGetValue(this.className + "." + method, out object v) ? (T)v : default;
+            if (Returns.TryGetValue(this.className + "." + method, out object v)) return (T)v;
+            // A Java object no answer is set for stands for itself, named after the call that gave it.
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(method) : default;
         }
 
         public void CallStatic(string method, params object[] args) => this.Call(method, args);
         public T CallStatic<T>(string method, params object[] args) => this.Call<T>(method, args);
         public T GetStatic<T>(string field) => this.Call<T>(field);
+        public T Get<T>(string field) => this.Call<T>(field);
         public void Dispose() { }
     }
 

@@ -34,7 +34,7 @@ namespace ETModel
 
     public static class JsonHelper
     {
-        public static string ToJson(object obj) => JsonMapper.ToJson(obj);
+        public static string ToJson(this object obj) => JsonMapper.ToJson(obj);
 
         public static T FromJson<T>(string str)
         {

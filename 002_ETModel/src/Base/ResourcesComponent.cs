@@ -53,6 +53,8 @@ namespace ETModel
             this.bundles[assetBundleName] = new ABInfo { AssetBundle = assetBundle, RefCount = 1 };
         }
 
+        public ETTask LoadBundleAsync(string assetBundleName) => this.LoadOneBundleAsync(assetBundleName);
+
         public ETTask LoadOneBundleAsync(string assetBundleName)
         {
             this.LoadOneBundle(assetBundleName);
@@ -163,12 +165,6 @@ namespace ETModel
             }
             return "";
         }
-    }
-
-    public class AudioAsset : Component
-    {
-        public SoundType Type;
-        public AudioClip Clip;
     }
 
     /// <summary>A FairyGUI package added from Resources/FUI/{name}_fui.</summary>

@@ -27,7 +27,7 @@ namespace ETModel
 
         private bool throwOnError;
 
-        public ulong ByteDownloaded => this.Request?.downloadedBytes ?? 0;
+        public long ByteDownloaded => (long)(this.Request?.downloadedBytes ?? 0);
 
         public void Update()
         {

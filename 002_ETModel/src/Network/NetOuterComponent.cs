@@ -265,13 +265,13 @@ namespace ETModel
             byte[] packet = new byte[sizeLength + size];
             if (sizeLength == Packet.PacketSizeLength4)
             {
-                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 4), size);
+                BitConverter.TryWriteBytes(new System.Span<byte>(packet, 0, 4), size);
             }
             else
             {
-                BitConverter.TryWriteBytes(new Span<byte>(packet, 0, 2), (ushort)size);
+                BitConverter.TryWriteBytes(new System.Span<byte>(packet, 0, 2), (ushort)size);
             }
-            BitConverter.TryWriteBytes(new Span<byte>(packet, sizeLength, 2), opcode);
+            BitConverter.TryWriteBytes(new System.Span<byte>(packet, sizeLength, 2), opcode);
             Array.Copy(body, 0, packet, sizeLength + Packet.MessageIndex, body.Length);
             lock (this.stream)
             {
