@@ -49,6 +49,7 @@ namespace ETModel
             
             byte[] descData = (ResourcesComponent.inst.GetAsset(packageBundleName, MakePackageFileName(packageName)) as TextAsset).bytes;
             UIPackage pkg = UIPackage.AddPackage(descData, "", LoadPackageResObject);
+            this.packages[packageName] = pkg;
 
             // Only the description bundle is released here; item resources are loaded later, one
             // bundle per item, through LoadPackageResObject.
@@ -65,6 +66,7 @@ namespace ETModel
             
             byte[] descData = (ResourcesComponent.inst.GetAsset(packageBundleName, MakePackageFileName(packageName)) as TextAsset).bytes;
             UIPackage pkg = UIPackage.AddPackage(descData, "", LoadPackageResObject);
+            this.packages[packageName] = pkg;
 
             ResourcesComponent.inst.UnloadOneBundle(packageBundleName);
             

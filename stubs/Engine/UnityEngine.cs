@@ -118,7 +118,10 @@ namespace UnityEngine
         {
             var m = c.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             if (m == null) return;
-            m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
+            // A message without arguments is called through a delegate, so no reflection frame
+            // (which may have no declaring type) lies between the host and the component.
+            if (m.GetParameters().Length == 0) ((Action)m.CreateDelegate(typeof(Action), c))();
+            else m.Invoke(c, new[] { value });
         }
     }
 

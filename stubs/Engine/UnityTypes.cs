@@ -284,8 +284,15 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, byte[]> assets = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>A bundle shipped unpacked is a folder holding its assets as files.</summary>
         public static AssetBundle LoadFromFile(string path)
         {
+            if (Directory.Exists(path))
+            {
+                AssetBundle folder = new AssetBundle();
+                foreach (string file in Directory.GetFiles(path)) folder.assets[Path.GetFileName(file)] = File.ReadAllBytes(file);
+                return folder;
+            }
             if (!File.Exists(path)) return null;
             return LoadFromMemory(File.ReadAllBytes(path));
         }
