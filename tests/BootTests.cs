@@ -19,7 +19,7 @@ namespace Tests
         public GameObject GameObject;
         public Assembly Hotfix;
 
-        public Booted(string forceUpdateVersion = "1.0.0")
+        public Booted(string forceUpdateVersion = "1.0.0", Action<string> prepareServer = null)
         {
             foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "server"), "*", SearchOption.AllDirectories))
             {
@@ -27,6 +27,7 @@ namespace Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.WriteAllText(target, File.ReadAllText(file).Replace("\"force_update_ver\":\"1.0.0\"", $"\"force_update_ver\":\"{forceUpdateVersion}\""));
             }
+            prepareServer?.Invoke(this.ServerRoot);
             this.Server = new GameServer.HttpFileServer(this.Scene.globalProtos[(int)this.Scene.appType].ManagerUrl, this.ServerRoot);
             if (Directory.Exists(PathHelper.AppHotfixResPath))
             {
@@ -34,10 +35,12 @@ namespace Tests
             }
         }
 
-        public bool Boot()
+        public string ResPath(string file) => Path.Combine(this.ServerRoot, "res/Android/StreamingAssets", file);
+
+        public bool Boot(int maxFrames = 2000)
         {
             this.GameObject = ExampleHost.CreateScene(this.Scene);
-            bool started = ExampleHost.RunFrames(this.GameObject, 2000);
+            bool started = ExampleHost.RunFrames(this.GameObject, maxFrames);
             this.Hotfix = started ? Game.EventSystem.Get(DLLType.Hotfix) : null;
             return started;
         }
@@ -48,6 +51,37 @@ namespace Tests
         {
             this.GameObject?.SendMessage("OnApplicationQuit");
             this.Server.Dispose();
+        }
+    }
+
+    /// <summary>Runs frames as Init does, for parts started without the boot.</summary>
+    public static class Frames
+    {
+        public static bool RunUntil(Func<bool> condition, int maxFrames = 500)
+        {
+            for (int frame = 0; frame < maxFrames && !condition(); frame++)
+            {
+                OneThreadSynchronizationContext.Instance.Update();
+                Game.EventSystem.Update();
+                Game.EventSystem.LateUpdate();
+                System.Threading.Thread.Sleep(5);
+            }
+            return condition();
+        }
+
+        /// <summary>A scene with the model systems and a timer, as Init starts it, closed again on dispose.</summary>
+        public static IDisposable Scene()
+        {
+            Game.Close();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(OneThreadSynchronizationContext.Instance);
+            Game.EventSystem.Add(DLLType.Model, typeof(Game).Assembly);
+            Game.Scene.AddComponent<TimerComponent>();
+            return new Closer();
+        }
+
+        private sealed class Closer : IDisposable
+        {
+            public void Dispose() => Game.Close();
         }
     }
 

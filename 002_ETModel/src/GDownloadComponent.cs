@@ -17,6 +17,15 @@ using UnityEngine.Networking;
 
 namespace ETModel
 {
+    [ObjectSystem]
+    public class GDownloadComponentAwakeSystem : AwakeSystem<GDownloadComponent>
+    {
+        public override void Awake(GDownloadComponent self)
+        {
+            self.Awake();
+        }
+    }
+
     /// <summary>
     /// Each URL has at most one entry in _curDownloadingDict from queueing until it finishes or
     /// errors, which is what lets duplicate requests share one download.

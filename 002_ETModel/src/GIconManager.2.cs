@@ -17,7 +17,7 @@ using UnityEngine;
 
 namespace ETModel
 {
-	public class GIconManager: Component
+	public partial class GIconManager: Component
 	{
 		/// <summary>
 		/// Set in Awake; GLoaderHelper reaches the manager through it, so it holds the most

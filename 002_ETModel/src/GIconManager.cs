@@ -24,4 +24,7 @@ namespace ETModel
 
 
 
+    public partial class GIconManager
+    {
+    }
 }

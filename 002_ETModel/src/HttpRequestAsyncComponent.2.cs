@@ -13,7 +13,7 @@ using UnityEngine.Networking;
 
 namespace ETModel
 {
-	internal class HttpRequestAsyncComponent : Component
+	internal partial class HttpRequestAsyncComponent : Component
 	{
 		/// <summary>
 		/// Set to true by Initialize and back to false when Update or SetException settles the

@@ -15,6 +15,10 @@ namespace ETModel
     }
 
 
+    internal partial class HttpRequestAsyncComponent
+    {
+    }
+
     class HttpRequestAsyncComponentUpdateSystem : UpdateSystem<HttpRequestAsyncComponent>
     {
         public override void Update(HttpRequestAsyncComponent self)
