@@ -50,6 +50,7 @@ namespace Tests
         public void Dispose()
         {
             this.GameObject?.SendMessage("OnApplicationQuit");
+            FairyGUI.GRoot.inst.RemoveChildren();
             this.Server.Dispose();
         }
     }

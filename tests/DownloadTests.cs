@@ -134,5 +134,27 @@ namespace Tests
             Frames.RunUntil(() => missing.IsCompleted);
             Assert.ThrowsAny<System.Exception>(() => missing.GetAwaiter().GetResult());
         }
+    
+        [Fact]
+        public void ApkUpdateResumesItsTempFileAndRejectsAWrongMd5()
+        {
+            using Booted booted = new Booted("1.0.1", root =>
+            {
+                File.WriteAllText(Path.Combine(root, "app.apk"), "APKDATA-0123");
+                string force = Path.Combine(root, "client-server/config/force");
+                File.WriteAllText(force, File.ReadAllText(force).Replace("\"apk_url\":\"\"", "\"apk_url\":\"http://localhost:18473/app.apk\"").Replace("\"apk_md5\":\"\"", $"\"apk_md5\":\"{MD5Helper.StringMD5("APKDATA-0123")}\""));
+            });
+            Directory.CreateDirectory(PathHelper.AppHotfixResPath);
+            File.WriteAllText(Hotfix("update_apk_1.0.0.apk.tmp"), "apkdata");
+            List<string> errors = new List<string>();
+            UnityEngine.Application.logMessageReceived += (message, stack, type) => errors.Add(message);
+
+            Assert.False(booted.Boot(100));
+            FUIDownloadView confirm = GRoot.inst.GetChildren().OfType<FUIDownloadView>().Single();
+            confirm.ui_btnConfirm.FireClick();
+            Assert.True(Frames.RunUntil(() => GRoot.inst.GetChildren().OfType<FUIMConfirmView>().Any()));
+            Assert.Equal("APKDATA-0123", File.ReadAllText(Hotfix("update.apk")));
+            Assert.Single(errors, e => e.Contains("don't match md5") && e.Contains("fileMd5: " + MD5Helper.StringMD5("apkdata-0123")));
+        }
     }
 }

@@ -192,7 +192,11 @@ namespace FairyGUI
             base.Dispose();
         }
 
-        internal override void Setup(XML xml) => this.ConstructFromXML(xml);
+        internal override void Setup(XML xml)
+        {
+            this.ConstructFromXML(xml);
+            this.AfterConstructFromXML();
+        }
 
         protected virtual void ConstructFromXML(XML xml)
         {
@@ -215,7 +219,6 @@ namespace FairyGUI
                         break;
                 }
             }
-            this.AfterConstructFromXML();
         }
 
         protected virtual void AfterConstructFromXML() { }
