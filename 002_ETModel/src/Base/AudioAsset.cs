@@ -31,7 +31,7 @@ namespace ETModel
     public class AudioAsset : Component
     {
         /// <summary>How long a clip no session plays stays cached.</summary>
-        public const long KeepTime = 60 * 1000;
+        public static long KeepTime = 60 * 1000;
 
         public SoundType Type;
         public AudioClip Clip;
