@@ -117,16 +117,16 @@ namespace ETModel
 					var wordCount = word.Length;
 					// For a word of length n, each start i and gap j reads the characters at i,
 					// i+(j+1), i+2(j+1) and so on. With content abcde and a two-letter word, i=0
-					// and j=1 read indices 0 and 2, giving ac; since j starts at 1, the smallest
-					// step is two positions.
-					for (int i = 0; i < content.Length - wordCount; i++) // 确定起点
+					// and j=0 read ab, and j=1 reads ac; reading stops at the end of the text.
+					for (int i = 0; i <= content.Length - wordCount; i++) // 确定起点
 					{
-						for (int j = i + 1; j <= content.Length - (i+wordCount); j++)  // 确定两个字的距离
+						for (int j = 0; j <= content.Length - (i+wordCount); j++)  // 确定两个字的距离
 						{
 							var sb = new System.Text.StringBuilder();
 							for (int k = 0; k < wordCount; k++)
 							{
 								var index = k + k * j + i;
+								if (index >= content.Length) break;
 								var sub = content.Substring(index, 1);
 								sb.Append(sub);
 							}

@@ -430,7 +430,11 @@ namespace FairyGUI
                 if (this._url == value) return;
                 this.ClearContent();
                 this._url = value;
-                if (!string.IsNullOrEmpty(value) && !value.StartsWith("ui://")) this.LoadExternal();
+                if (!string.IsNullOrEmpty(value) && !value.StartsWith("ui://"))
+                {
+                    this.TranslateUrl(value);
+                    this.LoadExternal();
+                }
             }
         }
 
@@ -463,11 +467,13 @@ namespace FairyGUI
         public Rect uvRect;
         public int refCount;
         public DestroyMethod destroyMethod;
-        public int width => this.nativeTexture?.width ?? 0;
-        public int height => this.nativeTexture?.height ?? 0;
+        private readonly Rect region;
+        public int width => this.region.width > 0 ? (int)this.region.width : this.nativeTexture?.width ?? 0;
+        public int height => this.region.height > 0 ? (int)this.region.height : this.nativeTexture?.height ?? 0;
         public NTexture root => this;
         public NTexture(Texture texture) { this.nativeTexture = texture; }
-        public NTexture(Texture texture, Rect region) { this.nativeTexture = texture; this.uvRect = region; }
+        /// <summary>A region of a texture, such as an image placed in an atlas.</summary>
+        public NTexture(Texture texture, Rect region) { this.nativeTexture = texture; this.region = region; this.uvRect = region; }
         public void AddRef() => this.refCount++;
         public void ReleaseRef() => this.refCount--;
         public void Dispose() { }

@@ -278,7 +278,8 @@ namespace UnityEngine
 
     /// <summary>
     /// An asset bundle is a zip archive whose entries are its assets: text and bytes load as
-    /// TextAsset, .ogg/.mp3/.wav entries as AudioClip (their text is the length in seconds).
+    /// TextAsset, .png/.jpg as Texture2D, .ogg/.mp3/.wav entries as AudioClip (their text is the
+    /// length in seconds).
     /// </summary>
     public class AssetBundle : Object
     {
@@ -314,9 +315,15 @@ namespace UnityEngine
 
         public Object LoadAsset(string name)
         {
-            string key = this.assets.Keys.FirstOrDefault(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase) || string.Equals(Path.GetFileNameWithoutExtension(k), name, StringComparison.OrdinalIgnoreCase));
+            string key = this.assets.Keys.FirstOrDefault(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase) || string.Equals(k, Path.GetFileName(name), StringComparison.OrdinalIgnoreCase) || string.Equals(Path.GetFileNameWithoutExtension(k), name, StringComparison.OrdinalIgnoreCase));
             if (key == null) return null;
             string ext = Path.GetExtension(key).ToLowerInvariant();
+            if (ext == ".png" || ext == ".jpg")
+            {
+                Texture2D texture = new Texture2D(1, 1) { name = Path.GetFileNameWithoutExtension(key) };
+                texture.LoadImage(this.assets[key]);
+                return texture;
+            }
             if (ext == ".ogg" || ext == ".mp3" || ext == ".wav")
             {
                 float.TryParse(System.Text.Encoding.UTF8.GetString(this.assets[key]), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float length);
