@@ -139,7 +139,7 @@ public readonly struct DES : ICrypto
     {
         using (var ms = new MemoryStream(_in.Length))
         using (var des = new DESCryptoServiceProvider())
-        using (var encryptor = des.CreateEncryptor())
+        using (var encryptor = des.CreateEncryptor(this.key, this.iv))
         using (var cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
         {
             cs.Write(_in, 0, _in.Length);
@@ -154,7 +154,7 @@ public readonly struct DES : ICrypto
     {
         using (var ms = new MemoryStream(security.Length))
         using (var des = new DESCryptoServiceProvider())
-        using (var encryptor = des.CreateDecryptor())
+        using (var encryptor = des.CreateDecryptor(this.key, this.iv))
         using (var cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
         {
             cs.Write(security, 0, security.Length);
@@ -180,8 +180,7 @@ public readonly struct AES : ICrypto
     public byte[] Encrypt(byte[] _in)
     {
         using (var ms = new MemoryStream(_in.Length))
-        using (var sa = this.sa)
-        using (var encryptor = sa.CreateEncryptor())
+        using (var encryptor = this.sa.CreateEncryptor())
         using (var cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
         {
             cs.Write(_in, 0, _in.Length);
@@ -193,8 +192,7 @@ public readonly struct AES : ICrypto
     public byte[] Decrypt(byte[] security)
     {
         using (var ms = new MemoryStream(security.Length))
-        using (var sa = this.sa)
-        using (var decryptor = sa.CreateDecryptor())
+        using (var decryptor = this.sa.CreateDecryptor())
         using (var cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
         {
             cs.Write(security, 0, security.Length);
