@@ -102,6 +102,26 @@ namespace Tests
         }
 
         [Fact]
+        public void TransitionsResumeAndLabelsClearOnBackspace()
+        {
+            Transition transition = new Transition { name = "t0" };
+            transition.SetPaused(true);
+            ETTask played = transition.PlayAsync();
+            Assert.False(played.IsCompleted);
+            ETTask resumed = transition.ResumePlayingAsync();
+            Assert.True(played.IsCompleted && resumed.IsCompleted);
+            Assert.True(new Transition().ResumePlayingAsync().IsCompleted);
+
+            GLabel label = new GLabel { text = "wolf" };
+            label.CleanupWhenPressKeyback();
+            label.CleanupWhenPressKeyback();
+            label.onKeyDown.Call(new InputEvent { keyCode = KeyCode.Return });
+            Assert.Equal("wolf", label.text);
+            label.onKeyDown.Call(new InputEvent { keyCode = KeyCode.Backspace });
+            Assert.Equal("", label.text);
+        }
+
+        [Fact]
         public void CaptureNeedsItsCameraAndMergesScrolledPages()
         {
             using IDisposable scene = Frames.Scene();

@@ -32,8 +32,10 @@ namespace FairyGUI
 
     public class EventListener
     {
+        private readonly object owner;
         private EventCallback0 callback0;
         private EventCallback1 callback1;
+        public EventListener(object owner = null) { this.owner = owner; }
         public bool isEmpty => this.callback0 == null && this.callback1 == null;
         public void Add(EventCallback0 c) => this.callback0 += c;
         public void Add(EventCallback1 c) => this.callback1 += c;
@@ -47,7 +49,7 @@ namespace FairyGUI
         public void Call(object data = null)
         {
             this.callback0?.Invoke();
-            this.callback1?.Invoke(new EventContext { data = data });
+            this.callback1?.Invoke(new EventContext { sender = this.owner, data = data, inputEvent = data as InputEvent ?? new InputEvent() });
         }
     }
 
@@ -85,7 +87,11 @@ namespace FairyGUI
             this.playing = false;
             if (processCallback) this.onCompleteCallback?.Invoke();
         }
-        public void SetPaused(bool paused) => this.Paused = paused;
+        public void SetPaused(bool paused)
+        {
+            this.Paused = paused;
+            if (!paused && this.playing) this.Complete();
+        }
         private void Complete()
         {
             if (this.Paused) return;
@@ -111,7 +117,7 @@ namespace FairyGUI
         public PackageItem packageItem;
         public bool isDisposed { get; private set; }
         public EventListener onClick { get; } = new EventListener();
-        public EventListener onKeyDown { get; } = new EventListener();
+        public EventListener onKeyDown { get; }
         public EventListener onAddedToStage { get; } = new EventListener();
         public EventListener onRemovedFromStage { get; } = new EventListener();
         public string resourceURL => this.packageItem == null ? null : "ui://" + this.packageItem.owner.id + this.packageItem.id;
@@ -119,6 +125,7 @@ namespace FairyGUI
         public virtual string text { get; set; } = "";
         public virtual string icon { get; set; }
         public Vector2 size => new Vector2(this.width, this.height);
+        public GObject() { this.onKeyDown = new EventListener(this); }
         public void SetSize(float w, float h) { this.width = w; this.height = h; }
         public void SetXY(float x, float y) { this.x = x; this.y = y; }
         public void SetPosition(float x, float y, float z) { this.x = x; this.y = y; }
