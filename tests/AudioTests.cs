@@ -8,12 +8,6 @@ namespace Tests
 {
     public class AudioTests
     {
-        private static T Wait<T>(ETTask<T> task)
-        {
-            Assert.True(Frames.RunUntil(() => task.IsCompleted));
-            return task.GetAwaiter().GetResult();
-        }
-
         private static AudioSource Source(long instanceId) => ((AudioSession)Game.EventSystem.Get(instanceId)).Source;
 
         [Fact]
@@ -55,22 +49,22 @@ namespace Tests
         {
             using IDisposable scene = Frames.Scene();
             VoiceChatComponent voice = Game.Scene.AddComponent<VoiceChatComponent, object>(1001u);
-            Assert.True(Wait(voice.EnterRoom("1234")));
+            Assert.True(Frames.Wait(voice.EnterRoom("1234")));
             Assert.True(voice.RoomEntered);
 
             string dir = Directory.CreateTempSubdirectory("voice").FullName;
             Assert.Equal(0, voice.StartRecording(Path.Combine(dir, "a.pcm")));
-            RecordFile record = Wait(voice.StopRecording());
+            RecordFile record = Frames.Wait(voice.StopRecording());
             Assert.Equal(0, record.code);
-            RecordFileWithId upload = Wait(voice.UploadRecordedFile(record.filePath));
+            RecordFileWithId upload = Frames.Wait(voice.UploadRecordedFile(record.filePath));
             Assert.Equal(0, upload.code);
-            RecordFileWithId download = Wait(voice.DownloadRecordedFile(upload.fileId, Path.Combine(dir, "b.pcm")));
+            RecordFileWithId download = Frames.Wait(voice.DownloadRecordedFile(upload.fileId, Path.Combine(dir, "b.pcm")));
             Assert.Equal(File.ReadAllBytes(record.filePath), File.ReadAllBytes(download.filePath));
-            Assert.Equal(0, Wait(voice.PlayRecordedFile(download.filePath)));
+            Assert.Equal(0, Frames.Wait(voice.PlayRecordedFile(download.filePath)));
 
-            RecordText text = Wait(voice.SpeechToText(upload.fileId));
+            RecordText text = Frames.Wait(voice.SpeechToText(upload.fileId));
             Assert.Equal(GME.QAVError.ERR_SERVICE_NOT_AVAILABLE, text.code);
-            Assert.True(Wait(voice.ExitRoom()));
+            Assert.True(Frames.Wait(voice.ExitRoom()));
             Assert.False(voice.RoomEntered);
         }
     }

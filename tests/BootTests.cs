@@ -70,6 +70,14 @@ namespace Tests
             return condition();
         }
 
+        public static T Wait<T>(ETTask<T> task)
+        {
+            Assert.True(RunUntil(() => task.IsCompleted));
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static void Wait(ETTask task) => Assert.True(RunUntil(() => task.IsCompleted));
+
         /// <summary>A scene with the model systems and a timer, as Init starts it, closed again on dispose.</summary>
         public static IDisposable Scene()
         {

@@ -94,18 +94,12 @@ namespace Tests
                 Assert.True(Frames.RunUntil(() => result != null));
                 Assert.Equal("0123456789", File.ReadAllText(savePath + "big_1.bin"));
                 Assert.Equal("ABCD", File.ReadAllText(savePath + "big.bin"));
-                Assert.Null(RunTask(Game.Scene.GetComponent<GDownloadComponent>().LoadAsync(server.Url + "missing.bin")));
+                Assert.Null(Frames.Wait(Game.Scene.GetComponent<GDownloadComponent>().LoadAsync(server.Url + "missing.bin")));
             }
 
             Game.Scene.RemoveComponent<GDownloadComponent>();
-            byte[] again = RunTask(Game.Scene.AddComponent<GDownloadComponent>().LoadAsync(url));
+            byte[] again = Frames.Wait(Game.Scene.AddComponent<GDownloadComponent>().LoadAsync(url));
             Assert.Equal("0123456789", System.Text.Encoding.UTF8.GetString(again));
-        }
-
-        private static T RunTask<T>(ETTask<T> task)
-        {
-            Frames.RunUntil(() => task.IsCompleted);
-            return task.GetAwaiter().GetResult();
         }
 
         public class Reply
@@ -124,10 +118,10 @@ namespace Tests
             using HttpRequestAsyncComponent http = ComponentFactory.Create<HttpRequestAsyncComponent>();
             http.AddRequestHeader("client", "64");
 
-            Reply got = RunTask(http.Get<Reply>(server.Url + "reply.json"));
+            Reply got = Frames.Wait(http.Get<Reply>(server.Url + "reply.json"));
             Assert.Equal(("wolf", 3), (got.name, got.count));
 
-            Reply posted = RunTask(http.PostJson<Reply>(server.Url + "echo", new Reply { name = "seer", count = 1 }));
+            Reply posted = Frames.Wait(http.PostJson<Reply>(server.Url + "echo", new Reply { name = "seer", count = 1 }));
             Assert.Equal(("seer", 1), (posted.name, posted.count));
 
             ETTask<string> missing = http.Get(server.Url + "missing");

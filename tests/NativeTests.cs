@@ -30,12 +30,6 @@ namespace Tests
     /// <summary>The phone's side is answered here, as Android would: by calling the receiver's method with JSON.</summary>
     public class NativeTests
     {
-        private static T Wait<T>(ETTask<T> task)
-        {
-            Assert.True(Frames.RunUntil(() => task.IsCompleted));
-            return task.GetAwaiter().GetResult();
-        }
-
         private static object[] LastCall(string method) => AndroidJavaObject.Calls.Last(c => c.method == method).args;
 
         [Fact]
@@ -49,18 +43,18 @@ namespace Tests
             ETTask<string> connect = im.Connect("token-1");
             Assert.Equal("token-1", LastCall("currentActivity.IMConnect")[0]);
             receiver.OnIMEvent("{\"event\":0,\"code\":0,\"user_id\":\"u1\"}");
-            Assert.Equal("u1", Wait(connect));
+            Assert.Equal("u1", Frames.Wait(connect));
 
             ETTask<IMMessage> send = im.SendMessage("u2", "hello");
             Assert.True(Frames.RunUntil(() => AndroidJavaObject.Calls.Last().method == "currentActivity.IMSendMessage"));
             receiver.OnIMEvent("{\"event\":8,\"code\":0,\"message\":{\"target_id\":\"u2\",\"message_id\":7,\"direction\":0,\"sent_state\":30}}");
-            IMMessage sent = Wait(send);
+            IMMessage sent = Frames.Wait(send);
             Assert.Equal((7, IMSentStates.Sent), (sent.message_id, sent.SentState));
 
             ETTask<System.Collections.Generic.List<IMConversation>> list = im.GetConversationList(10, 0);
             Assert.True(Frames.RunUntil(() => AndroidJavaObject.Calls.Last().method == "currentActivity.IMGetConversationList"));
             receiver.OnIMEvent("{\"event\":3,\"code\":500}");
-            Assert.Empty(Wait(list));
+            Assert.Empty(Frames.Wait(list));
         }
 
         [Fact]
@@ -80,16 +74,16 @@ namespace Tests
                 ETTask<string> album = device.OpenAlbum();
                 Assert.NotNull(LastCall("currentActivity.OpenAlbum"));
                 receiver.OnDeviceMedia("{\"err_code\":0,\"func_type\":1,\"path_name\":\"/sdcard/a.png\"}");
-                Assert.Equal("/sdcard/a.png", Wait(album));
+                Assert.Equal("/sdcard/a.png", Frames.Wait(album));
 
                 ETTask<MapLocation> location = device.SelectLocation();
                 receiver.OnDeviceMedia("{\"err_code\":3,\"func_type\":4}");
-                Assert.Null(Wait(location));
+                Assert.Null(Frames.Wait(location));
 
                 ETTask<DeviceInfo> info = device.RequestGetAllDeviceInfo();
                 Assert.NotNull(LastCall("com.bravefen.bailangsha.DeviceInfo.getAllDeviceInfoJson"));
                 global.SendMessage("OnGetDeviceJsonInfo", "{\"os\":\"Android\",\"android_id\":\"a1\"}");
-                Assert.Equal("a1", Wait(info).android_id);
+                Assert.Equal("a1", Frames.Wait(info).android_id);
 
                 Recorded<KeyboardShowOrHideEvent> keyboard = Recorded<KeyboardShowOrHideEvent>.On("OnKeyBoardShowOrHideEvent");
                 receiver.OnKeyBoardShowOrHide("{\"Height\":600}");
@@ -107,15 +101,15 @@ namespace Tests
         {
             using IDisposable scene = Frames.Scene();
             PermissionComponent permissions = Game.Scene.AddComponent<PermissionComponent>();
-            Assert.Equal(PermissionStatus.Denied, Wait(permissions.RequestGamePermission(GamePermission.eCamera)));
+            Assert.Equal(PermissionStatus.Denied, Frames.Wait(permissions.RequestGamePermission(GamePermission.eCamera)));
             Permission.Granted.Add(Permission.Camera);
-            Assert.Equal(PermissionStatus.Successful, Wait(permissions.RequestGamePermission(GamePermission.eCamera)));
+            Assert.Equal(PermissionStatus.Successful, Frames.Wait(permissions.RequestGamePermission(GamePermission.eCamera)));
             Permission.Granted.Clear();
 
             ETTaskCompletionSource<PermissionStatus> waiting = new ETTaskCompletionSource<PermissionStatus>();
             permissions._permissionWaitTaskSources[GamePermission.eLocation] = new System.Collections.Generic.List<ETTaskCompletionSource<PermissionStatus>> { waiting };
             new GameObject("Global").AddComponent<DeviceCallbackComponent>().OnPermissionCallback("{\"permission\":2,\"status\":3}");
-            Assert.Equal(PermissionStatus.DeniedAndDontAskAgain, Wait(waiting.Task));
+            Assert.Equal(PermissionStatus.DeniedAndDontAskAgain, Frames.Wait(waiting.Task));
         }
 
         [Fact]

@@ -64,12 +64,6 @@ namespace Tests
 
     public class NetworkTests
     {
-        private static T Wait<T>(ETTask<T> task)
-        {
-            Assert.True(Frames.RunUntil(() => task.IsCompleted));
-            return task.GetAwaiter().GetResult();
-        }
-
         [Fact]
         public void SessionCallRoundTripsAndPushesReachTheirHandler()
         {
@@ -80,7 +74,7 @@ namespace Tests
             using GameServer.TcpEchoServer server = new GameServer.TcpEchoServer("localhost");
             Session session = Game.Scene.AddComponent<NetOuterComponent>().Create(server.Address);
 
-            R2C_Ping response = (R2C_Ping)Wait(session.Call(new C2R_Ping { Text = "ping" }));
+            R2C_Ping response = (R2C_Ping)Frames.Wait(session.Call(new C2R_Ping { Text = "ping" }));
             Assert.Equal("ping", response.Text);
             Assert.True(response.RpcId > 0);
 

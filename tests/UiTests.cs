@@ -10,14 +10,6 @@ namespace Tests
 {
     public class UiTests
     {
-        private static T Wait<T>(ETTask<T> task)
-        {
-            Assert.True(Frames.RunUntil(() => task.IsCompleted));
-            return task.GetAwaiter().GetResult();
-        }
-
-        private static void Wait(ETTask task) => Assert.True(Frames.RunUntil(() => task.IsCompleted));
-
         /// <summary>A 4x4 white PNG, the shipped placeholder icon.</summary>
         private static string PlaceholderPng => Path.Combine(Application.streamingAssetsPath, "icon_frame.unity3d", "frame.png");
 
@@ -40,7 +32,7 @@ namespace Tests
                 Assert.Equal("", LangModel.Model["no_such_key"]);
                 language.InitModelGameLanguage();
                 Assert.Contains("Loading...", UIPackage.stringsSource.text);
-                Wait(language.InitHotfixGameLanguage());
+                Frames.Wait(language.InitHotfixGameLanguage());
                 Assert.Equal("Click", UIPackage.stringsSource.text.Trim());
             }
             finally
@@ -59,7 +51,7 @@ namespace Tests
             Game.Scene.AddComponent<GameLanguageComponet>();
             Game.Scene.AddComponent<GDownloadComponent>();
             EUIPackageComponent packages = Game.Scene.AddComponent<EUIPackageComponent>();
-            Assert.Equal("ETHotfix", Wait(EUIPackageHelper.AddPackageAsync("ETHotfix")).name);
+            Assert.Equal("ETHotfix", Frames.Wait(EUIPackageHelper.AddPackageAsync("ETHotfix")).name);
             Assert.IsType<NAudioClip>(UIPackage.GetItemAssetByURL("ui://ETHotfix/click"));
             packages.RemovePackage("ETHotfix");
             Assert.Null(UIPackage.GetByName("ETHotfix"));
@@ -92,13 +84,13 @@ namespace Tests
             Assert.Equal(("Retry?", 1), (view.ui_labContent.text, view.ui_showCancel.selectedIndex));
             view.ui_btnOK.FireClick();
             view.ui_btnCancel.FireClick();
-            Assert.True(Wait(answer));
+            Assert.True(Frames.Wait(answer));
             Assert.True(view.isDisposed);
 
             FUIMConfirmView popup = FUIMConfirmView.CreateInstance();
             ETTask<bool> backdrop = popup.ShowView(new FUIMConfirmView.ConfirmData { Content = "Leave?", isPopup = true, isShowCancel = true });
             popup.ui_Popup.onClick.Call();
-            Assert.False(Wait(backdrop));
+            Assert.False(Frames.Wait(backdrop));
         }
 
         [Fact]
@@ -128,10 +120,10 @@ namespace Tests
             CaptureScreenComponent capture = new GameObject("Global").AddComponent<CaptureScreenComponent>();
             GComponent target = new GComponent();
             target.SetSize(40, 20);
-            Assert.Null(Wait(capture.GetScreenShot(target, new RectInt(0, 0, 40, 20))));
+            Assert.Null(Frames.Wait(capture.GetScreenShot(target, new RectInt(0, 0, 40, 20))));
 
             capture.EnterCapture();
-            Texture2D shot = Wait(capture.GetScreenShot(target, new RectInt(10, 0, 40, 20)));
+            Texture2D shot = Frames.Wait(capture.GetScreenShot(target, new RectInt(10, 0, 40, 20)));
             Assert.Equal((30, 20), (shot.width, shot.height));
             capture.LeaveCapture();
 
@@ -153,9 +145,9 @@ namespace Tests
             cropper.Awake();
             ETTask<Texture2D> cropped = cropper.ShowCropper(PlaceholderPng);
             Assert.True(Frames.RunUntil(() => ImageCropper.Instance.IsOpen));
-            Assert.Null(Wait(cropper.ShowCropper(PlaceholderPng)));
+            Assert.Null(Frames.Wait(cropper.ShowCropper(PlaceholderPng)));
             ImageCropper.Instance.Crop(new RectInt(0, 0, 2, 2));
-            Texture2D result = Wait(cropped);
+            Texture2D result = Frames.Wait(cropped);
             Assert.Equal((300, 300, (byte)255), (result.width, result.height, result.pixels[0].r));
         }
 
@@ -169,11 +161,11 @@ namespace Tests
             File.WriteAllBytes(path, gif);
 
             GifComponent gifs = Game.Scene.AddComponent<GifComponent>();
-            GifClip clip = Wait(gifs.Load(path));
+            GifClip clip = Frames.Wait(gifs.Load(path));
             Assert.Equal((2, 1, 1), (clip.frames.Count, clip.width, clip.height));
             Assert.Equal(((byte)255, (byte)0), (clip.frames[0].m_texture2d.pixels[0].r, clip.frames[1].m_texture2d.pixels[0].r));
             Assert.Equal(0.1f, clip.frames[0].m_delaySec, 3);
-            Assert.Same(clip, Wait(gifs.Load("elsewhere", $"11{gif.Length}")));
+            Assert.Same(clip, Frames.Wait(gifs.Load("elsewhere", $"11{gif.Length}")));
         }
 
         [Fact]
@@ -203,7 +195,7 @@ namespace Tests
             using IDisposable scene = Frames.Scene();
             using (SceneChangeComponent change = Game.Scene.AddComponent<SceneChangeComponent>())
             {
-                Wait(change.ChangeSceneAsync("Map"));
+                Frames.Wait(change.ChangeSceneAsync("Map"));
                 Assert.Equal(100, change.Process);
             }
             Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
