@@ -51,6 +51,10 @@ namespace Tests
         {
             this.GameObject?.SendMessage("OnApplicationQuit");
             FairyGUI.GRoot.inst.RemoveChildren();
+            if (Directory.Exists(PathHelper.AppHotfixResPath))
+            {
+                Directory.Delete(PathHelper.AppHotfixResPath, true);
+            }
             this.Server.Dispose();
         }
     }
