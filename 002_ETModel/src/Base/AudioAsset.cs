@@ -73,6 +73,11 @@ namespace ETModel
                 return;
             }
             base.Dispose();
+            // The sessions are this asset's children, so they go with it.
+            foreach (AudioSession session in this.DicAudioSessions.Values)
+            {
+                session.Dispose();
+            }
             this.DicAudioSessions.Clear();
             if (this.AssetBundleName != null)
             {
