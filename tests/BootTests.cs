@@ -29,6 +29,11 @@ namespace Tests
             }
             prepareServer?.Invoke(this.ServerRoot);
             this.Server = new GameServer.HttpFileServer(this.Scene.globalProtos[(int)this.Scene.appType].ManagerUrl, this.ServerRoot);
+            DeleteDownloads();
+        }
+
+        private static void DeleteDownloads()
+        {
             if (Directory.Exists(PathHelper.AppHotfixResPath))
             {
                 Directory.Delete(PathHelper.AppHotfixResPath, true);
@@ -51,10 +56,7 @@ namespace Tests
         {
             this.GameObject?.SendMessage("OnApplicationQuit");
             FairyGUI.GRoot.inst.RemoveChildren();
-            if (Directory.Exists(PathHelper.AppHotfixResPath))
-            {
-                Directory.Delete(PathHelper.AppHotfixResPath, true);
-            }
+            DeleteDownloads();
             this.Server.Dispose();
         }
     }

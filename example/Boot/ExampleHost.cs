@@ -37,7 +37,8 @@ namespace Boot
         public static bool RunFrames(GameObject gameObject, int maxFrames)
         {
             int errors = 0;
-            Application.logMessageReceived += (message, stack, type) => errors += type == LogType.Exception ? 1 : 0;
+            Action<string, string, LogType> countErrors = (message, stack, type) => errors += type == LogType.Exception ? 1 : 0;
+            Application.logMessageReceived += countErrors;
             gameObject.SendMessage("Start");
             for (int frame = 0; frame < maxFrames && !Game.IsStartComplete && errors == 0; frame++)
             {
@@ -46,6 +47,7 @@ namespace Boot
                 gameObject.SendMessage("LateUpdate");
                 Thread.Sleep(10);
             }
+            Application.logMessageReceived -= countErrors;
             return Game.IsStartComplete;
         }
 
