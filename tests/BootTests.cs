@@ -111,6 +111,13 @@ namespace Tests
             Assert.Equal("TestHotfixSubscribMonoEvent", booted.HotfixStatic("ETHotfix.TestHotfixSubscribMonoEvent", "Received"));
             Assert.False(GlobalConfigComponent.Instance.IsReview);
 
+            string signedIn = "";
+            new FacebookComponent(7).OnLoginCallback = account => signedIn += account.user_id;
+            new GooglePlayCompnent(8).OnSignInSuccessCallback = account => signedIn += account.account_id;
+            booted.GameObject.SendMessage("OnFacebookLoginSuccess", "{\"user_id\":\"f1\"}");
+            booted.GameObject.SendMessage("OnGooglePlaySignInSuccess", "{\"account_id\":\"g1\"}");
+            Assert.Equal("f1g1", signedIn);
+
             booted.GameObject.SendMessage("OnApplicationPause", false);
             Assert.Equal(false, booted.HotfixStatic("ETHotfix.OnApplicationPause", "Paused"));
             Assert.True(Game.OnApplicationResumeTick > 0);

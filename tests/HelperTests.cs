@@ -82,8 +82,9 @@ namespace Tests
             Assert.Equal("clipboard", AndroidJavaObject.Calls.Last(c => c.method == "currentActivity.getSystemService").args[0]);
             Assert.Contains(AndroidJavaObject.Calls, c => c.method == "getSystemService.setPrimaryClip");
 
-            AndroidJavaObject.Returns["getItemAt.coerceToText"] = "copied on the phone";
+            AndroidJavaObject.Returns["coerceToText.toString"] = "copied on the phone";
             Assert.Equal("copied on the phone", Clipboard.GetText());
+            Assert.Equal("currentActivity", ((AndroidJavaObject)AndroidJavaObject.Calls.Last(c => c.method == "getItemAt.coerceToText").args.Single()).className);
         }
 
         [Fact]

@@ -68,10 +68,13 @@ namespace Tests
                 DeviceComponent device = Game.Scene.AddComponent<DeviceComponent>();
                 GameObject global = new GameObject("Global");
                 DeviceCallbackComponent receiver = global.AddComponent<DeviceCallbackComponent>();
-                Permission.Granted.Add("android.permission.READ_EXTERNAL_STORAGE");
                 Permission.Granted.Add(Permission.ExternalStorageWrite);
 
+                ETTask<string> refused = device.OpenAlbum();
+                Permission.Answer("android.permission.READ_EXTERNAL_STORAGE", false);
+                Assert.Equal("", Frames.Wait(refused));
                 ETTask<string> album = device.OpenAlbum();
+                Permission.Answer("android.permission.READ_EXTERNAL_STORAGE", true);
                 Assert.NotNull(LastCall("currentActivity.OpenAlbum"));
                 receiver.OnDeviceMedia("{\"err_code\":0,\"func_type\":1,\"path_name\":\"/sdcard/a.png\"}");
                 Assert.Equal("/sdcard/a.png", Frames.Wait(album));
@@ -88,21 +91,39 @@ namespace Tests
                 Recorded<KeyboardShowOrHideEvent> keyboard = Recorded<KeyboardShowOrHideEvent>.On("OnKeyBoardShowOrHideEvent");
                 receiver.OnKeyBoardShowOrHide("{\"Height\":600}");
                 Assert.Equal(600 / (int)FairyGUI.UIContentScaler.scaleFactor, keyboard.Value.Height);
+
+                Recorded<object> battery = Recorded<object>.On(EventIdType.DeveceBatteryChanged);
+                Recorded<object> wifi = Recorded<object>.On(EventIdType.DeviceWifiChanged);
+                SystemInfo.batteryLevel = 0.42f;
+                AndroidJavaObject.Returns["currentActivity.getWifiLevel"] = 1;
+                Assert.True(Frames.RunUntil(() => battery.Count == 1, 1500));
+                Assert.Equal((0.42f, EWifiQuality.eLow, 1), (device.GetBatteryLevel(), device.GetWifiQuality(), wifi.Count));
             }
             finally
             {
                 Application.platform = RuntimePlatform.LinuxPlayer;
                 Permission.Granted.Clear();
+                SystemInfo.batteryLevel = 1;
+                AndroidJavaObject.Returns.Remove("currentActivity.getWifiLevel");
             }
         }
 
         [Fact]
-        public void PermissionRequestsFollowTheGrantAndTheReceiversAnswer()
+        public void PermissionRequestsFollowTheDialogAndTheReceiversAnswer()
         {
             using IDisposable scene = Frames.Scene();
             PermissionComponent permissions = Game.Scene.AddComponent<PermissionComponent>();
-            Assert.Equal(PermissionStatus.Denied, Frames.Wait(permissions.RequestGamePermission(GamePermission.eCamera)));
-            Permission.Granted.Add(Permission.Camera);
+            async ETTask<PermissionStatus> AskUntilGranted()
+            {
+                while (await permissions.RequestGamePermission(GamePermission.eCamera) != PermissionStatus.Successful) { }
+                return PermissionStatus.Successful;
+            }
+            ETTask<PermissionStatus> first = permissions.RequestGamePermission(GamePermission.eCamera);
+            ETTask<PermissionStatus> asking = AskUntilGranted();
+            Permission.Answer(Permission.Camera, false);
+            Assert.Equal(PermissionStatus.Denied, Frames.Wait(first));
+            Permission.Answer(Permission.Camera, true);
+            Assert.Equal(PermissionStatus.Successful, Frames.Wait(asking));
             Assert.Equal(PermissionStatus.Successful, Frames.Wait(permissions.RequestGamePermission(GamePermission.eCamera)));
             Permission.Granted.Clear();
 
@@ -166,11 +187,12 @@ namespace Tests
             Game.Scene.AddComponent<DeviceComponent>();
 
             new JuLiangMobileApi(5).SubmitData(new SubmitDataParam { EventType = 2, EventJsonData = "{\"UserId\":42}" });
+            new JuLiangMobileApi(5).SubmitData(new SubmitDataParam { EventType = 3, EventJsonData = "{\"UserId\":42}" });
             global.AddComponent<DeviceCallbackComponent>();
             global.SendMessage("OnGetDeviceJsonInfo", "{\"oaid\":\"o-1\"}");
-            Assert.True(Frames.RunUntil(() => !server.Posts.IsEmpty));
-            LitJson.JsonData posted = LitJson.JsonMapper.ToObject(server.Posts.Single());
-            Assert.Equal((42, 2, "o-1"), ((int)posted["user_id"], (int)posted["event_type"], (string)posted["oaid"]));
+            Assert.True(Frames.RunUntil(() => server.Posts.Count == 2));
+            LitJson.JsonData[] posted = server.Posts.Select(LitJson.JsonMapper.ToObject).OrderBy(p => (int)p["event_type"]).ToArray();
+            Assert.Equal((42, 2, "o-1", 3), ((int)posted[0]["user_id"], (int)posted[0]["event_type"], (string)posted[0]["oaid"], (int)posted[1]["event_type"]));
         }
 
         [Fact]
@@ -183,10 +205,10 @@ namespace Tests
             AssistantCallbackComponent receiver = new GameObject("Global").AddComponent<AssistantCallbackComponent>();
             try
             {
-                Application.absoluteURL = "bls://open?Room=12&user=wolf%20king";
+                Application.absoluteURL = "bls://open?Room=12&user=wolf%20king&Nick=big+wolf";
                 receiver.OnAssistantEnter("{}");
                 Assert.Equal(12, assistant.GetIntParam("room"));
-                Assert.Equal("wolf king", assistant.GetStringParam("user"));
+                Assert.Equal(("wolf king", "big wolf"), (assistant.GetStringParam("user"), assistant.GetStringParam("nick")));
                 Assert.Equal(1, login.Count);
 
                 Application.absoluteURL = "https://example.invalid/?room=99";

@@ -7,27 +7,33 @@ namespace ETModel
 {
     class AndroidBoard : IBoard
     {
-        private static AndroidJavaObject GetClipboardManager()
+        private static AndroidJavaObject GetActivity()
         {
             using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-                return activity.Call<AndroidJavaObject>("getSystemService", "clipboard");
+                return unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             }
+        }
+
+        private static AndroidJavaObject GetClipboardManager(AndroidJavaObject activity)
+        {
+            return activity.Call<AndroidJavaObject>("getSystemService", "clipboard");
         }
 
         public void SetText(string str)
         {
             using (AndroidJavaClass clipData = new AndroidJavaClass("android.content.ClipData"))
             {
-                GetClipboardManager().Call("setPrimaryClip", clipData.CallStatic<AndroidJavaObject>("newPlainText", "text", str));
+                GetClipboardManager(GetActivity()).Call("setPrimaryClip", clipData.CallStatic<AndroidJavaObject>("newPlainText", "text", str));
             }
         }
 
         public string GetText()
         {
-            AndroidJavaObject clip = GetClipboardManager().Call<AndroidJavaObject>("getPrimaryClip");
-            return clip?.Call<AndroidJavaObject>("getItemAt", 0).Call<string>("coerceToText");
+            // ClipData.Item.coerceToText takes a Context and gives a CharSequence.
+            AndroidJavaObject activity = GetActivity();
+            AndroidJavaObject clip = GetClipboardManager(activity).Call<AndroidJavaObject>("getPrimaryClip");
+            return clip?.Call<AndroidJavaObject>("getItemAt", 0).Call<AndroidJavaObject>("coerceToText", activity).Call<string>("toString");
         }
     }
 }

@@ -63,8 +63,8 @@ namespace ETModel
         /// </summary>
         private string _photoFileName;
         /// <summary>
-        /// Replaced on each RequestGetAllDeviceInfo call; OnGetDeviceInfo completes whichever
-        /// source is stored at that moment and does not clear it.
+        /// Shared by every RequestGetAllDeviceInfo call made before the answer; OnGetDeviceInfo
+        /// clears it before completing it.
         /// </summary>
         private ETTaskCompletionSource<DeviceInfo> _getDeviceInfoTsc;
 
@@ -77,6 +77,7 @@ namespace ETModel
                 _androidActivity = (AndroidJavaObject)jc.GetStatic<AndroidJavaObject>("currentActivity");
             }
             _batteryLevel = Math.Max(SystemInfo.batteryLevel, 0);
+            UpdateBattery().Coroutine();
         }
 
         /// <summary>
@@ -533,6 +534,7 @@ namespace ETModel
                     bool b = await tcs.Task;
                     if (!b)
                     {
+                        _tcsOpenAlbum = null;
                         return string.Empty;
                     }
                 }
@@ -581,6 +583,7 @@ namespace ETModel
                     bool b = await tcs.Task;
                     if (!b)
                     {
+                        _tcsTakePhoto = null;
                         return string.Empty;
                     }
                 }
@@ -639,8 +642,11 @@ namespace ETModel
         {
             // The Java side is asked through the cached DeviceInfo class, and the answer arrives
             // later through OnGetDeviceInfo.
-            _getDeviceInfoTsc = new ETTaskCompletionSource<DeviceInfo>();
-            DeviceInfo?.CallStatic("getAllDeviceInfoJson");
+            if (_getDeviceInfoTsc == null)
+            {
+                _getDeviceInfoTsc = new ETTaskCompletionSource<DeviceInfo>();
+                DeviceInfo?.CallStatic("getAllDeviceInfoJson");
+            }
             var result = await _getDeviceInfoTsc.Task;
             return result;
         }
@@ -651,7 +657,9 @@ namespace ETModel
             // The JSON is parsed before completion, so the waiter receives a DeviceInfo object
             // rather than the raw string.
             var d = JsonHelper.FromJson<DeviceInfo>(json);
-            _getDeviceInfoTsc?.SetResult(d);
+            var tcs = _getDeviceInfoTsc;
+            _getDeviceInfoTsc = null;
+            tcs?.SetResult(d);
         }
     }
 }

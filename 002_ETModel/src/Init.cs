@@ -99,6 +99,8 @@ namespace ETModel
                 gameObject.AddComponent<CaptureScreenComponent>();
                 gameObject.AddComponent<LightCtrlCallBackComponent>();
                 gameObject.AddComponent<IMCallbackComponent>();
+                gameObject.AddComponent<FacebookCallbackComponent>();
+                gameObject.AddComponent<GooglePlayCallbackCompoent>();
 
                 // Starts true so startup continues when no update is needed; only a failed
                 // download makes it false.

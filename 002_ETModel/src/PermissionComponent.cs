@@ -128,13 +128,13 @@ namespace ETModel
             // Dispose, is ignored.
             if (this._permissionWaitTaskSources.TryGetValue(permission, out var waitlist))
             {
+                // Removing the key first lets a waiter's continuation, or the next
+                // RequestGamePermission for this permission, start a fresh system request.
+                this._permissionWaitTaskSources.Remove(permission);
                 foreach (var ele in waitlist)
                 {
                     ele.SetResult(status);
                 }
-                // Removing the key lets the next RequestGamePermission for this permission start a
-                // fresh system request.
-                this._permissionWaitTaskSources.Remove(permission);
             }
         }
 

@@ -196,7 +196,7 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Android
 {
-    /// <summary>Android runtime permissions: none is granted until the host grants it.</summary>
+    /// <summary>Android runtime permissions: none is granted until the host grants it. A request for one not granted opens a dialog that keeps its callbacks until the host answers it, as the user would.</summary>
     public static class Permission
     {
         public const string Microphone = "android.permission.RECORD_AUDIO";
@@ -205,9 +205,11 @@ namespace UnityEngine.Android
         public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
         public static readonly HashSet<string> Granted = new HashSet<string>();
         public static readonly List<string> Requested = new List<string>();
+        /// <summary>Open dialogs, oldest first: the permission asked for and the callbacks waiting for the answer.</summary>
+        public static readonly List<(string permission, PermissionCallbacks callbacks)> Dialogs = new List<(string, PermissionCallbacks)>();
 
         public static bool HasUserAuthorizedPermission(string permission) => Granted.Contains(permission);
-        public static void RequestUserPermission(string permission) => Requested.Add(permission);
+        public static void RequestUserPermission(string permission) => RequestUserPermissions(new[] { permission }, null);
         public static void RequestUserPermission(string permission, PermissionCallbacks callbacks) => RequestUserPermissions(new[] { permission }, callbacks);
 
         public static void RequestUserPermissions(string[] permissions, PermissionCallbacks callbacks)
@@ -215,8 +217,19 @@ namespace UnityEngine.Android
             foreach (string p in permissions)
             {
                 Requested.Add(p);
-                callbacks?.Answer(p, Granted.Contains(p));
+                if (Granted.Contains(p)) callbacks?.Answer(p, true, false);
+                else Dialogs.Add((p, callbacks));
             }
+        }
+
+        /// <summary>The user answers the oldest open dialog for the permission: granted, denied, or denied and don't ask again.</summary>
+        public static void Answer(string permission, bool granted, bool dontAskAgain = false)
+        {
+            int i = Dialogs.FindIndex(d => d.permission == permission);
+            PermissionCallbacks callbacks = Dialogs[i].callbacks;
+            Dialogs.RemoveAt(i);
+            if (granted) Granted.Add(permission);
+            callbacks?.Answer(permission, granted, dontAskAgain);
         }
     }
 
@@ -225,7 +238,13 @@ namespace UnityEngine.Android
         public event Action<string> PermissionGranted;
         public event Action<string> PermissionDenied;
         public event Action<string> PermissionDeniedAndDontAskAgain;
-        internal void Answer(string p, bool granted) { if (granted) this.PermissionGranted?.Invoke(p); else this.PermissionDenied?.Invoke(p); }
+
+        internal void Answer(string p, bool granted, bool dontAskAgain)
+        {
+            if (granted) this.PermissionGranted?.Invoke(p);
+            else if (dontAskAgain) this.PermissionDeniedAndDontAskAgain?.Invoke(p);
+            else this.PermissionDenied?.Invoke(p);
+        }
     }
 }
 

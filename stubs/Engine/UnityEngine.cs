@@ -118,10 +118,11 @@ namespace UnityEngine
         {
             var m = c.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             if (m == null) return;
-            // A message without arguments is called through a delegate, so no reflection frame
-            // (which may have no declaring type) lies between the host and the component.
+            // A message is called through a typed delegate, so no reflection frame (which may
+            // have no declaring type) lies between the host and the component.
             if (m.GetParameters().Length == 0) ((Action)m.CreateDelegate(typeof(Action), c))();
-            else m.Invoke(c, new[] { value });
+            else if (value is bool b) ((Action<bool>)m.CreateDelegate(typeof(Action<bool>), c))(b);
+            else ((Action<string>)m.CreateDelegate(typeof(Action<string>), c))((string)value);
         }
     }
 

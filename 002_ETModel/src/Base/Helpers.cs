@@ -116,7 +116,8 @@ namespace ETModel
 
         public static string Fmt(this string format, params object[] args) => string.Format(format, args);
 
-        public static string UnEscapeURL(this string url) => Uri.UnescapeDataString(url);
+        /// <summary>As Unity's UnEscapeURL, '+' stands for a space.</summary>
+        public static string UnEscapeURL(this string url) => Uri.UnescapeDataString(url.Replace('+', ' '));
     }
 
     public static class AssetBundleHelper
