@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Boot;
 using ETModel;
@@ -110,6 +111,7 @@ namespace Tests
             Assert.Equal(1, booted.HotfixStatic("ETHotfix.Init", "StartCount"));
             Assert.Equal("TestHotfixSubscribMonoEvent", booted.HotfixStatic("ETHotfix.TestHotfixSubscribMonoEvent", "Received"));
             Assert.False(GlobalConfigComponent.Instance.IsReview);
+            Assert.Equal("v1.0.0(1.0.0)", FairyGUI.GRoot.inst.GetChildren().OfType<FUIStartUp>().Single().ui_labVersion.text);
 
             string signedIn = "";
             new FacebookComponent(7).OnLoginCallback = account => signedIn += account.user_id;

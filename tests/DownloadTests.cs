@@ -145,6 +145,7 @@ namespace Tests
 
             Assert.False(booted.Boot(100));
             FUIDownloadView confirm = GRoot.inst.GetChildren().OfType<FUIDownloadView>().Single();
+            Assert.Equal("发现新版本，需下载12B，是否更新？", confirm.ui_labDesc.text);
             confirm.ui_btnConfirm.FireClick();
             Assert.True(Frames.RunUntil(() => GRoot.inst.GetChildren().OfType<FUIMConfirmView>().Any()));
             Assert.Equal("APKDATA-0123", File.ReadAllText(Hotfix("update.apk")));

@@ -23,17 +23,20 @@ namespace Tests
             Recorded<object> changed = Recorded<object>.On("GameLanguangeChanged");
             try
             {
-                language.ChangeGameLanguage(EGameLanguage.en);
-                Assert.Equal((int)EGameLanguage.en, PlayerPrefs.GetInt("game_language_key"));
-                Assert.Equal(("en", 1), (language.LanguageKeyConvert, changed.Count));
-
-                Game.Scene.AddComponent<LangModel>();
-                Assert.Equal("Loading...", LangModel.Model["model_loading"]);
+                foreach (var (lang, code) in language.LangMap.Where(l => l.Key != EGameLanguage.def))
+                {
+                    language.ChangeGameLanguage(lang);
+                    Assert.Equal(((int)lang, code), (PlayerPrefs.GetInt("game_language_key"), language.LanguageKeyConvert));
+                    new LangModel().Awake();
+                    Assert.Equal("Loading...", LangModel.Model["model_loading"]);
+                    UIPackage.SetStringsSource(new FairyGUI.Utils.XML("<resources/>"));
+                    language.InitModelGameLanguage();
+                    Assert.Contains("Loading...", UIPackage.stringsSource.text);
+                    Frames.Wait(language.InitHotfixGameLanguage());
+                    Assert.Equal("Click", UIPackage.stringsSource.text.Trim());
+                }
+                Assert.Equal(6, changed.Count);
                 Assert.Equal("", LangModel.Model["no_such_key"]);
-                language.InitModelGameLanguage();
-                Assert.Contains("Loading...", UIPackage.stringsSource.text);
-                Frames.Wait(language.InitHotfixGameLanguage());
-                Assert.Equal("Click", UIPackage.stringsSource.text.Trim());
             }
             finally
             {
@@ -63,6 +66,11 @@ namespace Tests
             Assert.True(Frames.RunUntil(() => first.texture != null && second.texture != null && file.texture != null));
             Assert.Same(first.texture, second.texture);
             Assert.Equal((2, 4), (first.texture.refCount, first.texture.width));
+            Texture2D icon = new Texture2D(1, 1);
+            icon.LoadImage(File.ReadAllBytes(PlaceholderPng));
+            RenderTexture page = (RenderTexture)first.texture.nativeTexture;
+            Rect at = first.texture.uvRect;
+            Assert.Equal(icon.pixels, Enumerable.Range(0, 16).Select(i => page.pixels[((int)at.y + i / 4) * page.width + (int)at.x + i % 4]));
             first.url = null;
             Assert.Equal(1, second.texture.refCount);
 
@@ -94,7 +102,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TransitionsResumeAndLabelsClearOnBackspace()
+        public void TransitionsResumeLabelsClearOnBackspaceAndRainbowKeepsAlpha()
         {
             Transition transition = new Transition { name = "t0" };
             transition.SetPaused(true);
@@ -111,6 +119,12 @@ namespace Tests
             Assert.Equal("wolf", label.text);
             label.onKeyDown.Call(new InputEvent { keyCode = KeyCode.Backspace });
             Assert.Equal("", label.text);
+
+            GTextField rainbow = new GTextField();
+            rainbow.AddRainbowEffect();
+            Color32[] vertices = Enumerable.Repeat(new Color32(0, 0, 0, 128), 4).ToArray();
+            rainbow.textField.applyEffect(vertices);
+            Assert.All(vertices, v => Assert.Equal(128, v.a));
         }
 
         [Fact]
@@ -166,6 +180,7 @@ namespace Tests
             Assert.Equal(((byte)255, (byte)0), (clip.frames[0].m_texture2d.pixels[0].r, clip.frames[1].m_texture2d.pixels[0].r));
             Assert.Equal(0.1f, clip.frames[0].m_delaySec, 3);
             Assert.Same(clip, Frames.Wait(gifs.Load("elsewhere", $"11{gif.Length}")));
+            Assert.Null(Frames.Wait(gifs.Load(path + ".missing")).frames);
         }
 
         [Fact]

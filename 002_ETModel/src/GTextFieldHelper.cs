@@ -60,7 +60,7 @@ namespace ETModel
                 Color charColor = Color.HSVToRGB(Mathf.PingPong(Time.realtimeSinceStartup * hueShiftSpeed + (sb * hueShiftWaveSize), 1f), 1f, 1f);
                 for (int j = i; j < i + elementsPerChar; j++)
                 {
-                    charColor.a = colors[j].a;
+                    charColor.a = colors[j].a / 255f;
                     colors[j] = charColor;
                     
                 }

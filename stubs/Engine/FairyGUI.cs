@@ -307,9 +307,8 @@ namespace FairyGUI
 
         public void FlushVars()
         {
-            string s = this.template;
-            foreach (var kv in this.vars) s = s.Replace("{" + kv.Key + "}", kv.Value).Replace("{" + kv.Key + "=", "{" + kv.Key + "=");
-            this.text = s;
+            // A variable stands as {name} or {name=default}; one not set shows its default.
+            this.text = System.Text.RegularExpressions.Regex.Replace(this.template, @"\{(\w+)(?:=([^}]*))?\}", m => this.vars.TryGetValue(m.Groups[1].Value, out string v) ? v : m.Groups[2].Value);
         }
     }
 

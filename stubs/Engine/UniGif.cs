@@ -1,6 +1,6 @@
 /*
  * Stand-in for the UniGif Unity plug-in (outside code): decodes a GIF read from a URL or path into
- * frame textures through StbImageSharp and hands them to the callback.
+ * frame textures through StbImageSharp and hands them to the callback, or throws.
  */
 using System;
 using System.Collections.Generic;
@@ -27,21 +27,16 @@ namespace UniGif
     {
         private static readonly HttpClient http = new HttpClient();
 
-        /// <summary>The callback gets (frames, loop count, width, height, byte count); loop count is 0 (loop forever).</summary>
-        public async void Load(string url, Action<List<GifTexture>, int, int, int, int> callback)
+        /// <summary>
+        /// The callback gets (frames, loop count, width, height, byte count); loop count is 0 (loop
+        /// forever). The GIF is read and decoded before Load returns, and a file that cannot be read
+        /// or decoded throws to the caller.
+        /// </summary>
+        public void Load(string url, Action<List<GifTexture>, int, int, int, int> callback)
         {
-            byte[] bytes;
-            try
-            {
-                bytes = url.StartsWith("http://") || url.StartsWith("https://")
-                    ? await http.GetByteArrayAsync(url)
-                    : File.ReadAllBytes(url.StartsWith("file://") ? new Uri(url).LocalPath : url);
-            }
-            catch (Exception e)
-            {
-                Debug.LogError($"UniGif load {url}: {e.Message}");
-                return;
-            }
+            byte[] bytes = url.StartsWith("http://") || url.StartsWith("https://")
+                ? http.GetByteArrayAsync(url).GetAwaiter().GetResult()
+                : File.ReadAllBytes(url.StartsWith("file://") ? new Uri(url).LocalPath : url);
 
             var frames = new List<GifTexture>();
             int width = 0, height = 0;

@@ -77,7 +77,8 @@ namespace UnityEngine
                 default: return new Color(v, p, q);
             }
         }
-        public static implicit operator Color32(Color c) => new Color32((byte)(c.r * 255), (byte)(c.g * 255), (byte)(c.b * 255), (byte)(c.a * 255));
+        /// <summary>Each channel is clamped to 0–1 first, as Unity does.</summary>
+        public static implicit operator Color32(Color c) => new Color32((byte)(Math.Clamp(c.r, 0, 1) * 255), (byte)(Math.Clamp(c.g, 0, 1) * 255), (byte)(Math.Clamp(c.b, 0, 1) * 255), (byte)(Math.Clamp(c.a, 0, 1) * 255));
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     }
 
@@ -145,6 +146,8 @@ namespace UnityEngine
 
     public class Texture : Object
     {
+        /// <summary>The texture's pixels, bottom row first, as Unity keeps them.</summary>
+        public Color32[] pixels;
         public int width { get; protected set; }
         public int height { get; protected set; }
         public FilterMode filterMode;
@@ -153,7 +156,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Color32[] pixels;
         public TextureFormat format;
         public Texture2D(int width, int height, TextureFormat format = TextureFormat.RGBA32, bool mipChain = false)
         {
@@ -208,9 +210,22 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.pixels = new Color32[width * height]; }
         public static RenderTexture GetTemporary(int width, int height, int depth = 0) => new RenderTexture(width, height, depth);
         public static void ReleaseTemporary(RenderTexture rt) { }
+    }
+
+    /// <summary>Texture copies, made on the pixels; nothing is drawn.</summary>
+    public static class Graphics
+    {
+        /// <summary>Copies a region of src to x, y of dst, rows counted from the bottom.</summary>
+        public static void CopyTexture(Texture src, int srcElement, int srcMip, int srcX, int srcY, int srcWidth, int srcHeight, Texture dst, int dstElement, int dstMip, int dstX, int dstY)
+        {
+            for (int row = 0; row < srcHeight; row++)
+            {
+                Array.Copy(src.pixels, (srcY + row) * src.width + srcX, dst.pixels, (dstY + row) * dst.width + dstX, srcWidth);
+            }
+        }
     }
 
     public enum CameraType { Game = 1 }

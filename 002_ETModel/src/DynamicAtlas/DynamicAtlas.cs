@@ -1,7 +1,8 @@
 /*
  * Packs loaded icons into square atlas pages of one AtlasGroup size. Each image gets a free
- * rectangle on the first page it fits (a new page is opened when none has room), a uv rect and a
- * FairyGUI NTexture over that region. Removing an image gives its rectangle back to its page.
+ * rectangle on the first page it fits (a new page is opened when none has room), its pixels copied
+ * there, a uv rect and a FairyGUI NTexture over that region. Removing an image gives its rectangle
+ * back to its page.
  */
 using System;
 using System.Collections.Generic;
@@ -71,6 +72,7 @@ namespace DynamicAtlas
             {
                 page.Add(new IntRect(slot.x, rect.top, slot.width, slot.height - rect.height));
             }
+            Graphics.CopyTexture(texture, 0, 0, 0, 0, texture.width, texture.height, this.renderTexList[index], 0, 0, rect.x, rect.y);
             Rect uv = new Rect((float)rect.x / this.size, (float)rect.y / this.size, (float)rect.width / this.size, (float)rect.height / this.size);
             NTexture nTexture = new NTexture(this.renderTexList[index], rect.rect);
             this.images[path] = new ImageInfo { nTexture = nTexture, oTexture = texture, texureIndex = index, rect = uv, intRect = rect };
