@@ -32,6 +32,7 @@ namespace Tests
             byte[] secret = rc4.StreamEncrypt(Encoding.ASCII.GetBytes("Plaintext"));
             Assert.Equal("BBF316E8D940AF0AD3", Convert.ToHexString(secret));
             Assert.Equal("Plaintext", Encoding.ASCII.GetString(new RC4(Encoding.ASCII.GetBytes("Key")).StreamDecrypt(secret)));
+            Assert.Equal("狼人 night", new RC4(Encoding.ASCII.GetBytes("Key")).StreamDecrypt(new RC4(Encoding.ASCII.GetBytes("Key")).StreamEncrypt("狼人 night")));
 
             byte[] key8 = Encoding.ASCII.GetBytes("12345678");
             DES des = new DES(key8, key8);
@@ -56,6 +57,14 @@ namespace Tests
             Chatter chatter = new Chatter();
             chatter.LogInfo("hello");
             Assert.Contains(lines, l => l.Contains("hello") && l.Contains("Tests.HelperTests+Chatter") && l.Contains("InstanceId="));
+            chatter.LogTrace("trace-1");
+            chatter.LogDebug("debug-1");
+            chatter.LogAssert(true, "kept quiet");
+            chatter.LogAssert(false, "assert-1");
+            new GameObject("lamp").LogDebug("debug-2");
+            Log.Assert(1 > 2, "assert-2");
+            Assert.All(new[] { "trace-1", "debug-1", "assert-1", "debug-2", "assert-2" }, m => Assert.Contains(lines, l => l.Contains(m)));
+            Assert.DoesNotContain(lines, l => l.Contains("kept quiet"));
 
             LogToUnityConsole console = UnityEngine.Object.FindObjectOfType<LogToUnityConsole>();
             console.include = LogToUnityConsole.EInclude.BlackList;

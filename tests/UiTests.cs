@@ -222,6 +222,10 @@ namespace Tests
             using Booted booted = new Booted();
             Assert.True(booted.Boot());
             FUIStartUp startUp = GRoot.inst.GetChildren().OfType<FUIStartUp>().Single();
+            Assert.Contains(SROptions.Current, SRF.Service.SRServiceManager.GetService<SRDebugger.Internal.InternalOptionsRegistry>().Containers);
+            GLoaderHelper icon = new GLoaderHelper { url = "icon/frame.png" };
+            Assert.True(Frames.RunUntil(() => icon.texture != null));
+            Game.Hotfix.OnSROptionsInit = () => SROptions.AddMethod("hotfix option", () => { });
             SRDebugger.Settings.Instance.RequireCode = false;
             for (int i = 0; i < 4; i++)
             {
@@ -231,7 +235,8 @@ namespace Tests
             startUp.ui_btn_SRDebug.FireClick();
             Assert.True(SRDebugger.Settings.Instance.RequireCode);
             Assert.Equal(new[] { 0, 0, 0, 0 }, SRDebugger.Settings.Instance.EntryCode);
-            Assert.NotNull(SRDebug.Instance);
+            Assert.Contains(SRDebug.Instance.Options, o => o.Name == "hotfix option");
+            Assert.Contains(SRDebug.Instance.Options, o => o.Name == "0" && o.Category == "DynamicAtlas");
             Assert.False(SROptions.IsEnabled);
         }
     }

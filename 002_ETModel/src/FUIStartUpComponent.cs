@@ -94,8 +94,8 @@ namespace ETModel
                 if (++clickCount < 5) return;
 
                 SROptions.SRDebugInitInRelease();
-                SROptions.Init();
                 Game.Hotfix.SROptionsInit();
+                SROptions.Init();
             });
 
             ShowLoading();

@@ -15,13 +15,13 @@ public static class LogEx
     /// </summary>
     public const int StackTraceIgnore = 4;
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogTrace(this ILogPropertys logPropertys, string message, Object context = default) { }
+    public static void LogTrace(this ILogPropertys logPropertys, string message, Object context = default) => Log.Trace(message, context, logPropertys, StackTraceIgnore);
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogDebug(this ILogPropertys logPropertys, string message, Object context = default) { }
+    public static void LogDebug(this ILogPropertys logPropertys, string message, Object context = default) => Log.Debug(message, context, logPropertys, StackTraceIgnore);
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogAssert(this ILogPropertys logPropertys, Object context, string message      = null) { }
+    public static void LogAssert(this ILogPropertys logPropertys, Object context, string message      = null) => Log.Assert(false, message, context, logPropertys, StackTraceIgnore);
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogAssert(this ILogPropertys logPropertys, bool     condition, string message = default, Object context = default) { }
+    public static void LogAssert(this ILogPropertys logPropertys, bool     condition, string message = default, Object context = default) => Log.Assert(condition, message, context, logPropertys, StackTraceIgnore);
     /// <summary>
     /// The optional context becomes the object the console selects and adds a Type name=... section
     /// after the logEx description.
@@ -43,13 +43,13 @@ public static class LogEx
     }
     
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogTrace(this Object context, string message) { }
+    public static void LogTrace(this Object context, string message) => Log.Trace(message, context, context, StackTraceIgnore);
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogDebug(this Object context, string message) { }
+    public static void LogDebug(this Object context, string message) => Log.Debug(message, context, context, StackTraceIgnore);
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogAssert(this Object context, string message = null) { }
+    public static void LogAssert(this Object context, string message = null) => Log.Assert(false, message, context, context, StackTraceIgnore);
     [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-    public static void LogAssert(this Object context, bool condition, string message = default) { }
+    public static void LogAssert(this Object context, bool condition, string message = default) => Log.Assert(condition, message, context, context, StackTraceIgnore);
     /// <summary>
     /// Passing the object twice makes the type filter use its full type name, giving an entry like
     /// &lt;Game.Player  name=Hero&gt;  &lt;Player  name=Hero&gt; for a component named Hero.

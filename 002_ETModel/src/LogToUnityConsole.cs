@@ -52,8 +52,7 @@ public class LogToUnityConsole : MonoBehaviour
 
     /// <summary>
     /// Indexed by Log.EType value, so rows must stay in enum order. Error and Fatal set ignoreTest
-    /// false and so bypass the filter, and the Assert row's LogType writes nothing on the path
-    /// without an exception.
+    /// false and so bypass the filter.
     /// </summary>
     [Header("Log Infos")]
     public  LogInfos[] logInfos = 
@@ -172,8 +171,8 @@ public class LogToUnityConsole : MonoBehaviour
             if (!string.IsNullOrWhiteSpace(logPropertysStr))
                 messageBuilder.AppendFormat(Inst.logFormat5, logPropertysStr);
             
-            // The Assert case writes nothing. A LogType not listed, such as Exception set in the
-            // Inspector, throws ArgumentOutOfRangeException naming logType.
+            // A LogType not listed, such as Exception set in the Inspector, throws
+            // ArgumentOutOfRangeException naming logType.
             switch (info.uLogType)
             {
                 case LogType.Error  
@@ -193,7 +192,7 @@ public class LogToUnityConsole : MonoBehaviour
                                     : throw new ArgumentOutOfRangeException(nameof(logType), logType, null);
 
                 case LogType.Assert 
-              : break;
+              : Debug.LogAssertion(messageBuilder.ToString(), context as Object); break;
             }
         }
     }

@@ -1,8 +1,8 @@
 /*
  * Holds the SRDebugger setup and the game's custom debug options. OnStartup registers the shared
  * instance as an option container after the first scene loads. SRDebugInitInRelease turns the
- * debugger on behind an entry code, starts it, then runs the init_ methods through reflection, and
- * those methods register buttons via AddMethod. AddMethod and AddProperty only reach
+ * debugger on behind an entry code, starts it, then runs the __init_ methods through reflection,
+ * and those methods register buttons via AddMethod. AddMethod and AddProperty only reach
  * SRDebug.Instance while the debugger is enabled. Each atlas button calls show, which puts a
  * texture into a panel inside the debug canvas and rewires that panel's move and scale buttons.
  */
@@ -129,9 +129,9 @@ public class SROptions : INotifyPropertyChanged
 
     static void AddOptions()
     {
-        // An ordinal match at index 0 means the method name must begin with exactly "init_". Each
+        // An ordinal match at index 0 means the method name must begin with exactly "__init_". Each
         // match is invoked with no target and no arguments, in the order reflection returns them.
-        var innerMethods = typeof (SROptions).GetMethods(BindingFlags.Public | BindingFlags.Static).Where(x => x.Name.IndexOf("init_", StringComparison.Ordinal) == 0);
+        var innerMethods = typeof (SROptions).GetMethods(BindingFlags.Public | BindingFlags.Static).Where(x => x.Name.IndexOf("__init_", StringComparison.Ordinal) == 0);
         foreach (var innerMethod in innerMethods)
         {
             innerMethod.Invoke(null, null);

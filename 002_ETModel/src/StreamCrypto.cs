@@ -1,7 +1,7 @@
 /*
  * Byte and string helpers for two cipher contracts. IStreamCrypto types such as RC4 fill an output
  * buffer of the input's length through Span, and decryption runs the same routine. ICrypto types
- * such as DES and AES return new byte arrays, which the string helpers carry as Base64. The block
+ * such as DES and AES return new byte arrays. The string helpers of both carry Base64. The block
  * wrappers push input through a CryptoStream in write mode into a MemoryStream and return its
  * bytes.
  */
@@ -30,10 +30,10 @@ public static class CryptoEx
     {
         byte[] data = Encoding.Default.GetBytes(normal);
         byte[] tart = crypto.StreamEncrypt(data);
-        return Encoding.UTF8.GetString(tart);
+        return Convert.ToBase64String(tart);
     }
 
-    public static string StreamDecrypt<T>(this T crypto, string _in) where T : struct, IStreamCrypto => crypto.StreamEncrypt(_in);
+    public static string StreamDecrypt<T>(this T crypto, string _in) where T : struct, IStreamCrypto => Encoding.UTF8.GetString(crypto.StreamDecrypt(Convert.FromBase64String(_in)));
 
     //BASE64
     public static string Encrypt<T>(this T       crypto, string normal) where T : struct, ICrypto

@@ -1,11 +1,14 @@
 /*
  * Does the host's part, as Unity would with the scene: creates the scene object holding
  * GlobalConfigComponent, with the fields serialized in Assets/scene.json, and Init; starts the
- * stand-in game server at the manager address the scene names; sends Start, then runs frames until
- * the boot completes or fails.
+ * stand-in game server at the manager address the scene names; runs the model assembly's
+ * RuntimeInitializeOnLoadMethod methods, sends Start, then runs frames until the boot completes or
+ * fails.
  */
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using ETModel;
 using UnityEngine;
@@ -39,6 +42,12 @@ namespace Boot
             int errors = 0;
             Action<string, string, LogType> countErrors = (message, stack, type) => errors += type == LogType.Exception ? 1 : 0;
             Application.logMessageReceived += countErrors;
+            // As Unity does once the scene is loaded, the model assembly's
+            // RuntimeInitializeOnLoadMethod methods run before Start.
+            foreach (MethodInfo method in typeof(Init).Assembly.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+            {
+                if (method.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))) method.Invoke(null, null);
+            }
             gameObject.SendMessage("Start");
             for (int frame = 0; frame < maxFrames && !Game.IsStartComplete && errors == 0; frame++)
             {
