@@ -48,6 +48,7 @@ namespace Tests
         {
             using Booted booted = new Booted(prepareServer: root => NewVersion(root, false));
             Assert.False(booted.Boot(150));
+            Assert.True(Frames.RunUntil(() => GRoot.inst.GetChildren().OfType<FUIDownloadView>().Any(v => v.ui_c1.selectedIndex == 1)));
             FUIDownloadView view = GRoot.inst.GetChildren().OfType<FUIDownloadView>().Single();
             Assert.Equal(1, view.ui_c1.selectedIndex);
 
@@ -144,6 +145,7 @@ namespace Tests
             UnityEngine.Application.logMessageReceived += (message, stack, type) => errors.Add(message);
 
             Assert.False(booted.Boot(100));
+            Assert.True(Frames.RunUntil(() => GRoot.inst.GetChildren().OfType<FUIDownloadView>().Any()));
             FUIDownloadView confirm = GRoot.inst.GetChildren().OfType<FUIDownloadView>().Single();
             Assert.Equal("发现新版本，需下载12B，是否更新？", confirm.ui_labDesc.text);
             confirm.ui_btnConfirm.FireClick();

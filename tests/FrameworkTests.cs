@@ -32,7 +32,7 @@ namespace Tests
         [Fact]
         public void EntityRunsAwakeOnAddAndDisposesChildrenOnRemove()
         {
-            Game.EventSystem.Add(DLLType.Model, typeof(Game).Assembly);
+            using System.IDisposable scene = Frames.Scene();
             Entity entity = new Entity();
             TestEntity child = entity.AddComponent<TestEntity>();
             Assert.Same(child, entity.GetComponent<TestEntity>());
