@@ -64,6 +64,7 @@ namespace Tests
 
             RecordText text = Frames.Wait(voice.SpeechToText(upload.fileId));
             Assert.Equal(GME.QAVError.ERR_SERVICE_NOT_AVAILABLE, text.code);
+            Assert.Equal(GME.QAVError.ERR_SERVICE_NOT_AVAILABLE, Frames.Wait(voice.SpeechToText(upload.fileId, "", "en-US")).code);
             Assert.True(Frames.Wait(voice.ExitRoom()));
             Assert.False(voice.RoomEntered);
         }

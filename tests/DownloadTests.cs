@@ -79,6 +79,7 @@ namespace Tests
             File.Delete(UnityEngine.Application.persistentDataPath + "/download/downloadFileList");
             string root = Directory.CreateTempSubdirectory("files").FullName;
             File.WriteAllText(Path.Combine(root, "big.bin"), "0123456789");
+            File.WriteAllText(Path.Combine(root, "empty.bin"), "");
             string savePath = Directory.CreateTempSubdirectory("save").FullName + "/";
             File.WriteAllText(savePath + "big.bin", "ABCD");
             string url;
@@ -96,6 +97,18 @@ namespace Tests
                 Assert.Equal("0123456789", File.ReadAllText(savePath + "big_1.bin"));
                 Assert.Equal("ABCD", File.ReadAllText(savePath + "big.bin"));
                 Assert.Null(Frames.Wait(Game.Scene.GetComponent<GDownloadComponent>().LoadAsync(server.Url + "missing.bin")));
+                Assert.Null(Frames.Wait(Game.Scene.GetComponent<GDownloadComponent>().LoadAsync(server.Url + "empty.bin")));
+
+                // With two loops allowed, a later top-priority request overtakes the waiting normal ones.
+                List<string> order = new List<string>();
+                Game.Scene.GetComponent<GDownloadComponent>().MaxDownloadItemNum = 2;
+                foreach ((string name, DownloadPriority priority) in new[] { ("a", DownloadPriority.eNormal), ("b", DownloadPriority.eNormal), ("c", DownloadPriority.eNormal), ("top", DownloadPriority.eMostTop) })
+                {
+                    File.WriteAllText(Path.Combine(root, name), name);
+                    Game.Scene.GetComponent<GDownloadComponent>().Load(server.Url + name, savePath, priority, (ok, data) => order.Add(name));
+                }
+                Assert.True(Frames.RunUntil(() => order.Count == 4));
+                Assert.Equal(new[] { "a", "top", "b", "c" }, order);
             }
 
             Game.Scene.RemoveComponent<GDownloadComponent>();
@@ -141,6 +154,7 @@ namespace Tests
             });
             Directory.CreateDirectory(PathHelper.AppHotfixResPath);
             File.WriteAllText(Hotfix("update_apk_1.0.0.apk.tmp"), "apkdata");
+            Directory.CreateDirectory(Hotfix("update.apk"));
             List<string> errors = new List<string>();
             UnityEngine.Application.logMessageReceived += (message, stack, type) => errors.Add(message);
 
@@ -149,6 +163,10 @@ namespace Tests
             FUIDownloadView confirm = GRoot.inst.GetChildren().OfType<FUIDownloadView>().Single();
             Assert.Equal("发现新版本，需下载12B，是否更新？", confirm.ui_labDesc.text);
             confirm.ui_btnConfirm.FireClick();
+            // A directory in the way of the finished package offers a retry.
+            Assert.True(Frames.RunUntil(() => GRoot.inst.GetChildren().OfType<FUIDownloadView>().Any(v => v.ui_c1.selectedIndex == 1)));
+            Directory.Delete(Hotfix("update.apk"));
+            GRoot.inst.GetChildren().OfType<FUIDownloadView>().Single().ui_btnRetry.FireClick();
             Assert.True(Frames.RunUntil(() => GRoot.inst.GetChildren().OfType<FUIMConfirmView>().Any()));
             Assert.Equal("APKDATA-0123", File.ReadAllText(Hotfix("update.apk")));
             Assert.Single(errors, e => e.Contains("don't match md5") && e.Contains("fileMd5: " + MD5Helper.StringMD5("apkdata-0123")));

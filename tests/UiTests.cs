@@ -77,7 +77,10 @@ namespace Tests
             bool failed = false;
             GLoaderHelper missing = new GLoaderHelper { OnLoadExtenerFailHandler = () => failed = true };
             missing.url = "http://localhost:1/none.png";
+            // A loader recycled while its icon waits in the queue leaves the atlas count as it was.
+            new GLoaderHelper { url = "icon/frame.png" }.url = null;
             Assert.True(Frames.RunUntil(() => failed));
+            Assert.Equal(1, second.texture.refCount);
         }
 
         [Fact]

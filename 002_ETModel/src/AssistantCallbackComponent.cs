@@ -35,7 +35,6 @@ namespace ETModel
 
         public void OnAssistantEnterInner(bool isCoolStart, string absoluteURL)
         {
-            absoluteURL = absoluteURL.UnEscapeURL();
             this.LogInfo("OnAssistantEnterInner  absoluteURL=" + absoluteURL);
 
             if (absoluteURL.Contains("bls://") == false)
@@ -57,9 +56,10 @@ namespace ETModel
                         try
                         {
                             // A pair with no '=' makes IndexOf return -1, so Substring throws; the
-                            // error is logged and that pair is dropped.
+                            // error is logged and that pair is dropped. Key and value are unescaped
+                            // after the split, so an encoded '&' or '=' stays in its value.
                             int index = x.IndexOf('=');
-                            return new string[] { x.Substring(0, index), x.Substring(index + 1) };
+                            return new string[] { x.Substring(0, index).UnEscapeURL(), x.Substring(index + 1).UnEscapeURL() };
                         }
                         catch (System.Exception e)
                         {

@@ -257,8 +257,8 @@ namespace ETModel
         #region BGM
         private AudioSession bgMusicAudioSession;
         public string BgmName {
-            // Reads the name of the current music session, so it needs music to be playing.
-            get { return bgMusicAudioSession.Name; }
+            // Reads the name of the current music session, or null while no music plays.
+            get { return bgMusicAudioSession?.Name; }
         }
         /// <summary>
         /// 播放音乐 只加载一次

@@ -163,7 +163,7 @@ namespace ETModel
 				}
 				else
 				{
-					downloadBytes = this.DownloadedSize;
+					downloadBytes += this.DownloadedSize;
 				}
 				return downloadBytes;
 			}
@@ -332,10 +332,10 @@ namespace ETModel
                 using (UnityWebRequestAsync r = ComponentFactory.Create<UnityWebRequestAsync>(isFromPool: true))
                 {
                     await r.Head(apkUrl, 10);
-                    if (r.Request.result == UnityWebRequest.Result.Success)
+                    if (r.Request.result == UnityWebRequest.Result.Success && long.TryParse(r.Request.GetResponseHeader("Content-Length"), out long size))
                     {
                         //不可以用Int32，大于2G！
-                        totalSize = long.Parse(r.Request.GetResponseHeader("Content-Length"));
+                        totalSize = size;
                         this.TotalSize = totalSize;
                     }
                     else
@@ -399,7 +399,7 @@ namespace ETModel
                                     {
                                         // 502, Connection refused OR Name or service not known 都会导致下载中断
 
-                                        int start_pos = (int)fileStream.Length;
+                                        long start_pos = fileStream.Length;
                                         var end_pos = Math.Min(0x02000000 + start_pos, totalSize);
                                         var needSize = end_pos - start_pos;
                                         LogEx.LogInfo(this, $"Start Download apk from: {start_pos} to {end_pos} size: {needSize}");
@@ -470,6 +470,7 @@ namespace ETModel
                             catch (Exception)
                             {
                                 error = LangModel.Model["download_err8"];
+                                failed = true;
                             }
                         }
                     }

@@ -149,6 +149,8 @@ namespace ETModel
             texture.Apply();
 
             RenderTexture.active = active;
+            _camera.targetTexture = null;
+            RenderTexture.ReleaseTemporary(rt);
 
             return texture;
         }

@@ -366,7 +366,8 @@ namespace ETModel
             {
                 return "";
             }
-            if (Application.platform == RuntimePlatform.Android)
+            // A scan started while this one awaited its permission is shared.
+            if (Application.platform == RuntimePlatform.Android && tcsScanQrCode == null)
             {
                 tcsScanQrCode = new ETTaskCompletionSource<string>();
                 _androidActivity.Call("StartScanQrCode");
@@ -420,13 +421,13 @@ namespace ETModel
 
         public bool isMicAvailable()
         {
-            return _androidActivity.Call<bool>("isMicAvailable");
+            return _androidActivity?.Call<bool>("isMicAvailable") ?? false;
         }
 
         public float GetSystemVolume()
         {
             // The Java int is divided by 100, so 40 becomes 0.4.
-            return (_androidActivity.Call<int>("GetSystemMusicVolume")) / 100.0f;
+            return (_androidActivity?.Call<int>("GetSystemMusicVolume") ?? 0) / 100.0f;
         }
 
         public bool OpenApp(string uri)

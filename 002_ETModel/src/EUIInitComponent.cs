@@ -55,7 +55,7 @@ namespace ETModel
             // Only packages that EUIPackageComponent has recorded are removed, and the call is
             // skipped if that component is absent.
             Game.Scene.GetComponent<EUIPackageComponent>()?.RemovePackage(FUIPackage.ETHotfix);
-            Game.Scene.GetComponent<EUIPackageComponent>()?.RemovePackage(FUIPackage.UIEffect);
+            Game.Scene.GetComponent<EUIPackageComponent>()?.RemovePackage(FUIPackage.DL_UISpine);
         }
     }
 }

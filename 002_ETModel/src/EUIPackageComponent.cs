@@ -167,9 +167,10 @@ namespace ETModel
                 method = DestroyMethod.Destroy;
             
                 // A missing asset is logged and returned as null without a record, so the unload
-                // callback will ignore it.
+                // callback will ignore it and its bundle is released here.
                 if (ret == null)
                 {
+                    ResourcesComponent.inst.UnloadBundle(fileAssetBundle);
                     Log.Error(
                         $"Load Bundle error  obj == null\nfileAssetBundle={fileAssetBundle}  perfabName={prefebName}  packageName:{packageName}  extension:{extension}");
                     return ret;

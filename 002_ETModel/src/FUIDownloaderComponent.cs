@@ -116,6 +116,10 @@ namespace ETModel
 			{
 				//ignore, still can play
 			}
+			if (this.IsDisposed)
+			{
+				return;
+			}
 			// This fills the ApkVer and ResVer variables of the version label's text template.
 			this.fuiLoading.ui_labVersion.SetVar("ApkVer", apkVer).SetVar("ResVer", resVer).FlushVars();
 		}

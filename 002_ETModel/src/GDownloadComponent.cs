@@ -384,6 +384,13 @@ namespace ETModel
                         // A missing or non-numeric Content-Length makes long.Parse throw, which
                         // the outer catch routes to OnDownloadError.
                         localContentLength=long.Parse( unityWebRequest.Request.GetResponseHeader("Content-Length"));
+                        // A zero size is reported as an error, since the completion block below
+                        // requires a positive size.
+                        if (localContentLength == 0)
+                        {
+                            OnDownloadError(item, "Content-Length 0");
+                            return;
+                        }
                     }
                     else
                     {
@@ -438,8 +445,7 @@ namespace ETModel
                         // Pauses 100 ms between successful fragments; the break above skips it.
                         await TimerComponent.inst.WaitAsync(100);
                     }
-                    // Requires a positive size, so a zero Content-Length skips both the loop and
-                    // this block.
+                    // Requires a positive size; a zero Content-Length was reported as an error above.
                     if (localContentLength > 0 && startIndex >= localContentLength)
                     {
                         item.IsDownloading = false;
@@ -560,16 +566,16 @@ namespace ETModel
                 return false;
             }
 
-            // targetIndex ends as the last waiting entry whose Priority compares lower by the
+            // targetIndex ends as the first waiting entry whose Priority compares lower by the
             // enum's underlying value. For example, queued values [2, 0, 0] and a new item of 1
-            // give targetIndex 2, so the queue becomes [2, 0, 1, 0]. With no lower entry, the item
+            // give targetIndex 1, so the queue becomes [2, 1, 0, 0]. With no lower entry, the item
             // goes to the end.
             int targetIndex = -1;
             RemoteDonwloadItem itemContentRemove = null;
             for (int i = 0; i < _downLoadQueue.Count; i++)
             {
                 RemoteDonwloadItem itemTemp = _downLoadQueue[i];
-                if (!itemTemp.IsDownloading && itemTemp.Priority < item.Priority)
+                if (targetIndex == -1 && !itemTemp.IsDownloading && itemTemp.Priority < item.Priority)
                 {
                     targetIndex = i;
                 }

@@ -3,8 +3,8 @@
  * the loader url to a real source using a table read once from a text asset in an asset bundle,
  * and it prefers an entry for the current language. LoadExternal either decodes bytes already on
  * the loader or queues the url with GIconManager. Results come back through OnLoadSuccess and
- * OnLoadFail, and FreeExternal only lowers the shared texture's refCount, leaving disposal to
- * GIconManager's sweep.
+ * OnLoadFail, and FreeExternal disposes a texture decoded from bytes but only lowers the shared
+ * texture's refCount, leaving disposal to GIconManager's sweep.
  */
 using System;
 using System.Collections.Generic;
@@ -115,6 +115,13 @@ namespace ETModel
 
 		protected override void FreeExternal(NTexture tex)
 		{
+			// A texture decoded from the loader's bytes is outside the atlas and is disposed here.
+			if (tex.destroyMethod != DestroyMethod.None)
+			{
+				tex.Dispose();
+				return;
+			}
+
 			// The texture stays in the atlas; GIconManager disposes it once its refCount is zero
 			// or below at a sweep.
 			tex.refCount -= 1;
@@ -128,9 +135,10 @@ namespace ETModel
 		private void OnLoadSuccess(NTexture tex, Texture original, string url)
 		{
 			// Loads finish later, so a loader reassigned to another url in the meantime ignores
-			// the stale result.
+			// the stale result and gives back the count GIconManager raised for it.
 			if (!string.Equals(url, this.url))
 			{
+				tex.refCount -= 1;
 				Log.Warning("loader url dont match, returned......");
 				return;
 			}

@@ -198,10 +198,10 @@ public class LogToUnityConsole : MonoBehaviour
     }
 
     /// <summary>
-    /// logEx contributes the string itself, its type plus name for a Unity object, its type for
-    /// other objects, or nothing for null, extended by GetPropertysStr for ILogPropertys. context
-    /// then adds separator2 with short type and name for a live Unity object, nothing for a
-    /// destroyed or null one, or separator2 and type otherwise. Separator2 closes the first part
+    /// logEx contributes the string itself, its type plus name for a live Unity object, its type
+    /// for a destroyed or other object, or nothing for null, extended by GetPropertysStr for
+    /// ILogPropertys. context then adds separator2 with short type and name for a live Unity
+    /// object, nothing for a destroyed or null one, or separator2 and type otherwise. Separator2 closes the first part
     /// inside logFormat5's angle brackets and opens the second.
     /// </summary>
     private static string LogPropertys(string type, object propertys, object context)
@@ -210,7 +210,7 @@ public class LogToUnityConsole : MonoBehaviour
         string property1Str = propertys switch
         {
             string str => str                                                                                                     //直接是字符
-        ,             Object unityC => type + Inst.thisPropertysSeparator1 + Inst.thisPropertysNameStr + "=" + unityC.name //unity对象
+        ,             Object unityC when unityC != null => type + Inst.thisPropertysSeparator1 + Inst.thisPropertysNameStr + "=" + unityC.name //unity对象
          ,               { }          => type                                                                                //普通对象
           , null         => string.Empty                                                                                       //Null 
         };

@@ -10,6 +10,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GME;
 using static GME.QAVError;
 
@@ -301,21 +302,21 @@ namespace ETModel
             this.tcsRecord = null;
             this.tcsPlayRecord = null;
             
-            // Each dictionary is cleared only after its loop ends, because removing entries while
-            // enumerating Values would throw InvalidOperationException.
-            foreach (var v in this.uploadCallBack.Values)
+            // Each loop runs over a copy of the callbacks, since a resumed caller may start another
+            // request, and each dictionary is cleared after its loop ends.
+            foreach (var v in this.uploadCallBack.Values.ToArray())
             {
                 v.Invoke(-1, "", "");
             }
             this.uploadCallBack.Clear();
 
-            foreach (var v in this.downloadCallBack.Values)
+            foreach (var v in this.downloadCallBack.Values.ToArray())
             {
                 v.Invoke(-1, "", "");
             }
             this.downloadCallBack.Clear();
 
-            foreach (var v in this.speechTextCallBack.Values)
+            foreach (var v in this.speechTextCallBack.Values.ToArray())
             {
                 v.Invoke(-1, "", "");
             }
@@ -868,14 +869,15 @@ namespace ETModel
             
             int result = 0;
             // The SDK overload is picked by which languages are given. Neither uses the SDK
-            // default, both pass source and target, and only speechLanguage passes it alone.
+            // default, a target passes source and target (the source defaulting to cmn-Hans-CN),
+            // and only speechLanguage passes it alone.
             if (string.IsNullOrEmpty(speechLanguage) && string.IsNullOrEmpty(translatelanguage))
             {
                 result = ITMGContext.GetInstance().GetPttCtrl().SpeechToText(fileID);
             }
-            else if (!string.IsNullOrEmpty(speechLanguage) && !string.IsNullOrEmpty(translatelanguage))
+            else if (!string.IsNullOrEmpty(translatelanguage))
             {
-                result = ITMGContext.GetInstance().GetPttCtrl().SpeechToText(fileID, speechLanguage, translatelanguage);
+                result = ITMGContext.GetInstance().GetPttCtrl().SpeechToText(fileID, string.IsNullOrEmpty(speechLanguage) ? "cmn-Hans-CN" : speechLanguage, translatelanguage);
             }
             else if (!string.IsNullOrEmpty(speechLanguage))
             {
@@ -1015,8 +1017,8 @@ namespace ETModel
             if (!this.uploadCallBack.TryGetValue(filepath, out Action<int, string, string> callback))
                 return;
 
-            callback.Invoke(code, filepath, fileid);
             this.uploadCallBack.Remove(filepath);
+            callback.Invoke(code, filepath, fileid);
         }
 
         /// <summary>
@@ -1037,8 +1039,8 @@ namespace ETModel
             if (!this.downloadCallBack.TryGetValue(fileid, out Action<int, string, string> callback))
                 return;
 
-            callback.Invoke(code, filepath, fileid);
             this.downloadCallBack.Remove(fileid);
+            callback.Invoke(code, filepath, fileid);
         }
 
         /// <summary>
@@ -1056,8 +1058,8 @@ namespace ETModel
             if (!this.speechTextCallBack.TryGetValue(fileid, out Action<int, string, string> callback))
                 return;
 
-            callback.Invoke(code, fileid, result);
             this.speechTextCallBack.Remove(fileid);
+            callback.Invoke(code, fileid, result);
         }
         
         /// <summary>
