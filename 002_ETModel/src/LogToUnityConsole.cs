@@ -201,8 +201,8 @@ public class LogToUnityConsole : MonoBehaviour
     /// logEx contributes the string itself, its type plus name for a live Unity object, its type
     /// for a destroyed or other object, or nothing for null, extended by GetPropertysStr for
     /// ILogPropertys. context then adds separator2 with short type and name for a live Unity
-    /// object, nothing for a destroyed or null one, or separator2 and type otherwise. Separator2 closes the first part
-    /// inside logFormat5's angle brackets and opens the second.
+    /// object, nothing for a destroyed or null one, or separator2 and type otherwise. Separator2
+    /// closes the first part inside logFormat5's angle brackets and opens the second.
     /// </summary>
     private static string LogPropertys(string type, object propertys, object context)
     {
