@@ -41,7 +41,7 @@ namespace ETModel
         private readonly Dictionary<string, string> dictSoundInfo = new Dictionary<string, string>();
 
         //url->sound
-        private readonly Dictionary<string, string> dictSoundInfo2 = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> dictSoundNameByUrl = new Dictionary<string, string>();
 
  
 
@@ -67,8 +67,8 @@ namespace ETModel
             // Yields once so the loading below runs after the caller has resumed.
             await Task.Yield();
             ResourcesComponent.inst.LoadBundle(SoundInfoAssetBundleName);
-            string strLanguageDict = (ResourcesComponent.inst.GetAsset(SoundInfoAssetBundleName, "SoundInfo") as TextAsset).text;
-            string[] infoList = strLanguageDict.Split('\n');
+            string soundInfoText = (ResourcesComponent.inst.GetAsset(SoundInfoAssetBundleName, "SoundInfo") as TextAsset).text;
+            string[] infoList = soundInfoText.Split('\n');
 
             foreach (string info in infoList)
             {
@@ -78,7 +78,7 @@ namespace ETModel
                 // indexing kv[2] throws. A repeated name or url overwrites the earlier entry.
                 string[] kv = info.Split(',');
                 this.dictSoundInfo[kv[0]] = kv[1];
-                this.dictSoundInfo2[kv[2]] = kv[0];
+                this.dictSoundNameByUrl[kv[2]] = kv[0];
             }
             // The bundle is only needed while parsing, so it is unloaded once both maps are
             // filled.
@@ -88,9 +88,9 @@ namespace ETModel
 
         public void Destroy()
         {
-            foreach (AudioAsset assbundle in this.dictAudioAssets.Values) {
+            foreach (AudioAsset audioAsset in this.dictAudioAssets.Values) {
                 // Disposes every cached asset. Its sessions are its children, so they go with it.
-                assbundle.Dispose();
+                audioAsset.Dispose();
             }
             this.dictAudioAssets.Clear();
         }
@@ -102,11 +102,11 @@ namespace ETModel
             // asset is unloaded.
             long now = TimeHelper.Now;
             foreach (var kv in this.dictAudioAssets) {
-                AudioAsset assetBundleCache = kv.Value;
-                if (assetBundleCache.ExpireTime == 0) {
+                AudioAsset audioAsset = kv.Value;
+                if (audioAsset.ExpireTime == 0) {
                     continue;
                 }
-                if (now < assetBundleCache.ExpireTime) {
+                if (now < audioAsset.ExpireTime) {
                     continue;
                 }
 
@@ -116,10 +116,10 @@ namespace ETModel
             // Removal is done in a second pass because a dictionary cannot be modified while it is
             // being enumerated.
             foreach (string key in this.waitingDelAsset) {
-                if (!this.dictAudioAssets.TryGetValue(key, out AudioAsset assetBundleCache)) {
+                if (!this.dictAudioAssets.TryGetValue(key, out AudioAsset audioAsset)) {
                     continue;
                 }
-                assetBundleCache.Dispose();
+                audioAsset.Dispose();
                 this.dictAudioAssets.Remove(key);
             }
             this.waitingDelAsset.Clear();
@@ -134,7 +134,7 @@ namespace ETModel
         /// <returns></returns>
         public string GetSoundFileNameByUrl(string url)
         {
-            if (this.dictSoundInfo2.TryGetValue(url, out string value))
+            if (this.dictSoundNameByUrl.TryGetValue(url, out string value))
                 return value;
             // An unknown url yields the empty string rather than null.
             return "";
@@ -166,7 +166,7 @@ namespace ETModel
         {
             string name;
             // The url is mapped to a sound name first. An unknown url plays nothing and returns 0.
-            if (this.dictSoundInfo2.TryGetValue(url, out name))
+            if (this.dictSoundNameByUrl.TryGetValue(url, out name))
             {
                 AudioSession s = this.PlaySound(SoundType.Effect, name, volume, loop, cb);
                 return s != null ? s.InstanceId : 0L;
@@ -225,11 +225,11 @@ namespace ETModel
             // Clearing the sequence ids first stops every running PlayEffectSeq loop at its next
             // step. Music sessions are not touched.
             this.seqSoundInstance.Clear();
-            foreach (AudioAsset assbundle in this.dictAudioAssets.Values)
+            foreach (AudioAsset audioAsset in this.dictAudioAssets.Values)
             {
-                if (assbundle.Type == SoundType.Effect)
+                if (audioAsset.Type == SoundType.Effect)
                 {
-                    foreach (AudioSession s in assbundle.DicAudioSessions.Values)
+                    foreach (AudioSession s in audioAsset.DicAudioSessions.Values)
                     {
                         s.Stop();
                     }
@@ -309,11 +309,11 @@ namespace ETModel
             this.effectVolume = volume;
 
             // 同步所有音效
-            foreach (AudioAsset assbundle in this.dictAudioAssets.Values)
+            foreach (AudioAsset audioAsset in this.dictAudioAssets.Values)
             {
-                if (assbundle.Type == SoundType.Effect)
+                if (audioAsset.Type == SoundType.Effect)
                 {
-                    foreach (AudioSession s in assbundle.DicAudioSessions.Values)
+                    foreach (AudioSession s in audioAsset.DicAudioSessions.Values)
                     {
                         // Only the setting factor changes. Each session keeps its own per-call
                         // volume, so its final volume is the new setting times that value.
@@ -355,11 +355,11 @@ namespace ETModel
             this.effectMute = value;
 
             // 同步所有音效静音设置
-            foreach (AudioAsset assbundle in this.dictAudioAssets.Values)
+            foreach (AudioAsset audioAsset in this.dictAudioAssets.Values)
             {
-                if (assbundle.Type == SoundType.Effect)
+                if (audioAsset.Type == SoundType.Effect)
                 {
-                    foreach (AudioSession s in assbundle.DicAudioSessions.Values)
+                    foreach (AudioSession s in audioAsset.DicAudioSessions.Values)
                     {
                         // Sessions created later get the mute state from GetSoundMute.
                         s.SetMute(value);
@@ -416,26 +416,26 @@ namespace ETModel
         /// </summary>
         private AudioSession PlaySound(SoundType type, string name, float volume, bool loop, Action cb = null)
         {
-            AudioAsset assetBundle = this.GetAudioAsset(type, name);
-            if (assetBundle == null)
+            AudioAsset audioAsset = this.GetAudioAsset(type, name);
+            if (audioAsset == null)
             {
                 return null;
             }
             // Resetting ExpireTime keeps LateUpdate from unloading a clip that is in use again.
-            assetBundle.ExpireTime = 0;
+            audioAsset.ExpireTime = 0;
 
             // The session is a child of the asset, so disposing the asset in LateUpdate or Destroy
             // also removes its sessions.
-            AudioSession audioSession = ComponentFactory.CreateWithParent<AudioSession>(assetBundle, true);
+            AudioSession audioSession = ComponentFactory.CreateWithParent<AudioSession>(audioAsset, true);
             audioSession.Name = name;
-            audioSession.Source.clip = assetBundle.Clip;
+            audioSession.Source.clip = audioAsset.Clip;
             // The final volume is setting volume times call volume. For example, an effect setting
             // of 0.5 with a call volume of 0.8 plays at 0.4.
             audioSession.InitVolume(this.GetSoundSettingVolume(type), volume);
             audioSession.SetMute(GetSoundMute(type));
             audioSession.Play(loop, cb);
 
-            assetBundle.AddAudioSession(audioSession);
+            audioAsset.AddAudioSession(audioSession);
             return audioSession;
         }
         /// <summary>
@@ -443,21 +443,21 @@ namespace ETModel
         /// </summary>
         public AudioSession GetSound(SoundType type, string name, float volume)
         {
-            AudioAsset assetBundle = this.GetAudioAsset(type, name);
-            if (assetBundle == null)
+            AudioAsset audioAsset = this.GetAudioAsset(type, name);
+            if (audioAsset == null)
             {
                 return null;
             }
-            assetBundle.ExpireTime = 0;
+            audioAsset.ExpireTime = 0;
 
-            AudioSession audioSession = ComponentFactory.CreateWithParent<AudioSession>(assetBundle, true);
+            AudioSession audioSession = ComponentFactory.CreateWithParent<AudioSession>(audioAsset, true);
             audioSession.Name = name;
-            audioSession.Source.clip = assetBundle.Clip;
+            audioSession.Source.clip = audioAsset.Clip;
             audioSession.InitVolume(this.GetSoundSettingVolume(type), volume);
             audioSession.SetMute(GetSoundMute(type));
             audioSession.Pause();
 
-            assetBundle.AddAudioSession(audioSession);
+            audioAsset.AddAudioSession(audioSession);
             return audioSession;
         }
         /// <summary>
@@ -500,9 +500,9 @@ namespace ETModel
             
             // A cache hit returns the asset with the type it was first loaded with, even if this
             // call passes another type.
-            if (this.dictAudioAssets.TryGetValue(assetName, out AudioAsset assetBundleCache))
+            if (this.dictAudioAssets.TryGetValue(assetName, out AudioAsset audioAsset))
             {
-                return assetBundleCache;
+                return audioAsset;
             }
 
             string soundFile;
@@ -510,28 +510,28 @@ namespace ETModel
             if (!this.dictSoundInfo.TryGetValue(assetName, out soundFile))
                 return null;
             
-            assetBundleCache = ComponentFactory.Create<AudioAsset>(true);
-            assetBundleCache.Type = type;
+            audioAsset = ComponentFactory.Create<AudioAsset>(true);
+            audioAsset.Type = type;
 
             // The bundle name is "fui_" plus the source file name, converted by StringToAB and
             // lowercased. The clip inside the bundle is looked up by the source file name.
             string assetBundleName = AssetBundleHelper.StringToAB("fui_" + soundFile).ToLower();
             ResourcesComponent.inst.LoadOneBundle(assetBundleName);
            
-            AudioClip assetBundle = ResourcesComponent.inst.GetAsset(assetBundleName, soundFile) as AudioClip;
-            if (assetBundle == null)
+            AudioClip clip = ResourcesComponent.inst.GetAsset(assetBundleName, soundFile) as AudioClip;
+            if (clip == null)
             {
                 // A failed load disposes the new asset and does not cache it, so the next request
                 // tries loading again.
-                assetBundleCache.Dispose();
+                audioAsset.Dispose();
                 Log.Error($"Load Sound Assest <color='RED'>{assetName}</color> failure.");
                 return null;
             }
-            assetBundleCache.Clip = assetBundle;
-            assetBundleCache.AssetBundleName = assetBundleName;
+            audioAsset.Clip = clip;
+            audioAsset.AssetBundleName = assetBundleName;
 
-            this.dictAudioAssets.Add(assetName, assetBundleCache);
-            return assetBundleCache;
+            this.dictAudioAssets.Add(assetName, audioAsset);
+            return audioAsset;
         }
 
         /// <summary>
