@@ -317,10 +317,10 @@ namespace ETModel
             string error = null;
             string exception = null;
 
-            var d2 = new DirectoryInfo(PathHelper.AppHotfixResPath);
-            if (!d2.Exists)
+            var hotfixFolder = new DirectoryInfo(PathHelper.AppHotfixResPath);
+            if (!hotfixFolder.Exists)
             {
-                d2.Create();
+                hotfixFolder.Create();
             }
 
             // 获取下载文件总大小
@@ -405,13 +405,13 @@ namespace ETModel
                                         LogEx.LogInfo(this, $"Start Download apk from: {start_pos} to {end_pos} size: {needSize}");
 
                                         // 等待超时或者下载中断
-                                        ETTask d = r.DownloadFragmentAsync(apkUrl, start_pos, end_pos - 1, 24 * 3600 * 1000);
+                                        ETTask downloadTask = r.DownloadFragmentAsync(apkUrl, start_pos, end_pos - 1, 24 * 3600 * 1000);
 
                                         var oldDownloadedByte = 0;
                                         var oldTime = Time.time;
                                         while (true)
                                         {
-                                            if (d.Status == AwaiterStatus.Faulted || d.Status == AwaiterStatus.Canceled)
+                                            if (downloadTask.Status == AwaiterStatus.Faulted || downloadTask.Status == AwaiterStatus.Canceled)
                                             {
                                                 LogEx.LogInfo(this, $"download failure. goto OnError...");
                                                 error = LangModel.Model["download_err6"];
@@ -434,7 +434,7 @@ namespace ETModel
                                                 break;
                                             }
 
-                                            if (d.IsCompleted)
+                                            if (downloadTask.IsCompleted)
                                             {
                                                 LogEx.LogInfo(this, $"download complete. write to file...");
                                                 await fileStream.WriteAsync(r.Request.downloadHandler.data, 0, (int)r.ByteDownloaded);
@@ -746,16 +746,16 @@ namespace ETModel
 					return EUpdateType.ClearAndUpdateHotfix;
 			}
 			
-			int hva = VersionCompare(HotfixResVersion, RemoteVersion);
-			if (hva == 0)
+			int hotfixVsRemote = VersionCompare(HotfixResVersion, RemoteVersion);
+			if (hotfixVsRemote == 0)
 			{
 				// Version相同, 不更新Hotfix
 				return EUpdateType.Skip;
 			}
-			else if (hva < 0)
+			else if (hotfixVsRemote < 0)
 			{
-				int ava = VersionCompare(ApkResVersion, RemoteVersion);
-				if (ava != 0)
+				int apkVsRemote = VersionCompare(ApkResVersion, RemoteVersion);
+				if (apkVsRemote != 0)
 				{
 					// Hotfix资源需要更新
 					return EUpdateType.ClearAndUpdateHotfix;

@@ -55,7 +55,7 @@ namespace ETModel
         private static int MAX_RETRY_TIMES = 1;
 
         //http请求超时时间
-        private static int TIEM_OUT = 5;
+        private static int TIME_OUT = 5;
 
         //分段下载时每段的下载大小
         private static int MAX_DOWNLOAD_SIZE = 1000000;
@@ -378,7 +378,7 @@ namespace ETModel
                 {
                     // The HEAD result bounds the fragment loop; a failure here reaches
                     // OnDownloadError before any file is created.
-                    await unityWebRequest.Head(stringUrl, TIEM_OUT);
+                    await unityWebRequest.Head(stringUrl, TIME_OUT);
                     if (unityWebRequest.Request.result == UnityWebRequest.Result.Success)
                     {
                         // A missing or non-numeric Content-Length makes long.Parse throw, which
@@ -421,7 +421,7 @@ namespace ETModel
                             // 1,000,000–2,000,000 and 2,000,000–2,500,000.
                             long endPos = startIndex + MAX_DOWNLOAD_SIZE;
                             long finalDownLoadNeedLength = endPos > localContentLength ? localContentLength : endPos;
-                            await unityWebRequest.DownloadFragmentAsync(stringUrl, startIndex, finalDownLoadNeedLength, TIEM_OUT);
+                            await unityWebRequest.DownloadFragmentAsync(stringUrl, startIndex, finalDownLoadNeedLength, TIME_OUT);
                             if (unityWebRequest.Request.result == UnityWebRequest.Result.Success)
                             { 
                                 var bytes = unityWebRequest.Request.downloadHandler.data; 
@@ -655,12 +655,12 @@ namespace ETModel
             {
                 return expectedFileName;
             } 
-            int _ = expectedFileName.LastIndexOf('_');
+            int underscorePos = expectedFileName.LastIndexOf('_');
             int pos = expectedFileName.LastIndexOf('.');
             // With an underscore, the digits between it and the extension are incremented:
             // "img_3.png" gives "img_4.png", and "img_.png" gives "img_1.png" because the number
             // defaults to 0.
-            if (_ >= 0)
+            if (underscorePos >= 0)
             {
                 try
                 {
@@ -669,14 +669,14 @@ namespace ETModel
                     if (pos >= 0)
                     {
                         tail = expectedFileName.Substring(pos);
-                        if (pos > _ + 1)
+                        if (pos > underscorePos + 1)
                         {
-                            num = expectedFileName.Substring(_ + 1, pos - _ - 1);
+                            num = expectedFileName.Substring(underscorePos + 1, pos - underscorePos - 1);
                         }
                     }
                     else
                     {
-                        num = expectedFileName.Substring(_ + 1);
+                        num = expectedFileName.Substring(underscorePos + 1);
                     }
                     // Non-digit text after the underscore, or a number too large for int, makes
                     // Convert.ToInt32 throw and lands in the catch.

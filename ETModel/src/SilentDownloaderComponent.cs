@@ -86,21 +86,21 @@ namespace ETModel
 				return false;
 			// GetFileName drops directory parts only, so any extension stays.
 			var fileNameWithoutExt = Path.GetFileName(fileName);
-			var ver = EUIPackageComponent.MakeSourceAssetBundle(packageName, fileNameWithoutExt);
+			var bundleName = EUIPackageComponent.MakeSourceAssetBundle(packageName, fileNameWithoutExt);
 			//fui的spine去掉了ui_packageName结尾，但是bundle还是按照没去的格式打出来的，要改为一致的才能找到
 			if (packageName.EndsWith("Spine", StringComparison.InvariantCultureIgnoreCase))
 			{
 				// Spine packages get "_skeletondata" appended, giving
 				// "<bundle>_skeletondata.unity3d".
-				ver = ver + "_" + SkeletonData;
+				bundleName = bundleName + "_" + SkeletonData;
 			}
-			ver += ".unity3d";
+			bundleName += ".unity3d";
 			// Lowercasing happens after the extension is added, so the existence check and the
 			// queued name match exactly.
-			ver = ver.ToLower();
-			if (File.Exists(Path.Combine(PathHelper.AppHotfixResPath, ver)))
+			bundleName = bundleName.ToLower();
+			if (File.Exists(Path.Combine(PathHelper.AppHotfixResPath, bundleName)))
 				return false;
-			Add(ver, onComplete);
+			Add(bundleName, onComplete);
 			return true;
 		}
 
