@@ -387,30 +387,30 @@ namespace ETModel
         {
             try
             {
-                var t = JsonHelper.FromJson<ScanQrCodeResult>(qrCodeResult);
+                var scanResult = JsonHelper.FromJson<ScanQrCodeResult>(qrCodeResult);
                 // The source is taken and cleared before it is completed, so code resuming from
                 // the await can start a new scan.
-                ETTaskCompletionSource<string> t1 = tcsScanQrCode;
+                ETTaskCompletionSource<string> tcs = tcsScanQrCode;
                 tcsScanQrCode = null;
                 // An error code of 0 means success and yields the decoded text; any other code
                 // yields an empty string.
-                if (t.error == 0)
+                if (scanResult.error == 0)
                 {
-                    t1?.SetResult(t.qrText);
+                    tcs?.SetResult(scanResult.qrText);
                 }
                 else
                 {
-                    t1?.SetResult("");
+                    tcs?.SetResult("");
                 }
             }
             catch (Exception e)
             {
                 // JSON that cannot be parsed is treated like a failed scan: the pending waiter is
                 // released with an empty string.
-                ETTaskCompletionSource<string> t1 = tcsScanQrCode;
+                ETTaskCompletionSource<string> tcs = tcsScanQrCode;
                 tcsScanQrCode = null;
                 //解析失败
-                t1?.SetResult("");
+                tcs?.SetResult("");
             }
         }
 
@@ -532,8 +532,8 @@ namespace ETModel
                 // with an empty string.
                 foreach (var tcs in tcsList)
                 {
-                    bool b = await tcs.Task;
-                    if (!b)
+                    bool granted = await tcs.Task;
+                    if (!granted)
                     {
                         _tcsOpenAlbum = null;
                         return string.Empty;
@@ -581,8 +581,8 @@ namespace ETModel
                 Permission.RequestUserPermissions(permissions.ToArray(),cbs);
                 foreach (var tcs in tcsList)
                 {
-                    bool b = await tcs.Task;
-                    if (!b)
+                    bool granted = await tcs.Task;
+                    if (!granted)
                     {
                         _tcsTakePhoto = null;
                         return string.Empty;
