@@ -262,14 +262,14 @@ namespace ETModel
 
             // Sum of piece heights minus content height, the overlap between the last page and the
             // one before it: three 400-pixel pieces over 1000 of content gives 200.
-            var mreHeight = Math.Abs(height - realHeight);
+            var overlapHeight = Math.Abs(height - realHeight);
 
             Texture2D targetTexture = new Texture2D(width, realHeight);
             int posx = 0;
             int posy = 0;
             for (int i = 0; i < tex.Length; i++)
             {
-                var getPixelLeft = tex[i].GetPixels32(0);
+                var piecePixels = tex[i].GetPixels32(0);
                 if (i > 0)
                 {
                     var prevHeight = tex[i - 1].height;
@@ -277,30 +277,30 @@ namespace ETModel
                     // Only the bottom piece is shortened. In the 1000 example, piece 0 fills rows
                     // 0-199, piece 1 rows 200-599 and piece 2 rows 600-999.
                     if (i == 1)
-                        prevHeight -= mreHeight;
+                        prevHeight -= overlapHeight;
 
                     posy += prevHeight;
 
-                    targetTexture.SetPixels32(posx, posy, (int)tex[i].width, tex[i].height, getPixelLeft); //关键代码  
+                    targetTexture.SetPixels32(posx, posy, (int)tex[i].width, tex[i].height, piecePixels); //关键代码  
                 }
                 else if (tex.Length == 1) // 如果只有一张;
                 {
                     var pixelList = new List<Color32>();
-                    for (int j = 0; j < getPixelLeft.Length; j++)
+                    for (int j = 0; j < piecePixels.Length; j++)
                     {
-                        // With one piece, the first width*mreHeight pixels, its bottom rows, are
-                        // skipped: a 400-pixel piece over 300 of content drops 100 rows.
-                        if (j >= tex[i].width * mreHeight)
-                            pixelList.Add(getPixelLeft[j]);
+                        // With one piece, the first width*overlapHeight pixels, its bottom rows,
+                        // are skipped: a 400-pixel piece over 300 of content drops 100 rows.
+                        if (j >= tex[i].width * overlapHeight)
+                            pixelList.Add(piecePixels[j]);
                     }
 
-                    targetTexture.SetPixels32(posx, posy, (int) tex[i].width, tex[i].height - mreHeight, pixelList.ToArray());
+                    targetTexture.SetPixels32(posx, posy, (int) tex[i].width, tex[i].height - overlapHeight, pixelList.ToArray());
                 }
                 else
                 {
-                    // Writing only height - mreHeight rows keeps the bottom rows of the last page
-                    // and drops its top, which overlaps the previous page.
-                    targetTexture.SetPixels32(posx, posy, (int) tex[i].width, tex[i].height - mreHeight, getPixelLeft); //关键代码  
+                    // Writing only height - overlapHeight rows keeps the bottom rows of the last
+                    // page and drops its top, which overlaps the previous page.
+                    targetTexture.SetPixels32(posx, posy, (int) tex[i].width, tex[i].height - overlapHeight, piecePixels); //关键代码  
                 }
             }
 

@@ -315,12 +315,12 @@ namespace ETModel
 			if (dynamicAtlas.renderTextureCount >= DynamicAtlasTextureCount
 			    || dynamicAtlas.imageCount > MAX_POOL_SIZE)
 			{
-				var indleTextures = dynamicAtlas.imageEnumerable
+				var idleTextures = dynamicAtlas.imageEnumerable
 					.Where(x => x.Value.nTexture.refCount <= 0)
 					.Select(x => (x.Key, x.Value.nTexture))
 					.ToArray();
 
-				foreach (var (requestURL, nTexture) in indleTextures)
+				foreach (var (requestURL, nTexture) in idleTextures)
 				{
                     dynamicAtlas.removeTexture(requestURL);
                     nTexture.Dispose();

@@ -73,13 +73,13 @@ namespace ETModel
 
 			initTextureInfo();
 
-			var postfix = GameLanguageComponet.Instance.CurLanguageKey + "/";
+			var langPrefix = GameLanguageComponet.Instance.CurLanguageKey + "/";
 
 			if (GameLanguageComponet.Instance.CurLanguage != EGameLanguage.def
-			    && !sUrl.StartsWith(postfix)
+			    && !sUrl.StartsWith(langPrefix)
 			    && !sUrl.StartsWith("ui://"))
 			{
-				var langUrl = postfix + sUrl;
+				var langUrl = langPrefix + sUrl;
 				if (dictTextureInfo.TryGetValue(langUrl, out var langTextureInfo))
 				{
 					return realUrl = langTextureInfo.abNameOrUrl;

@@ -53,18 +53,18 @@ namespace ETModel
             float hueShiftWaveSize = 0.08f)
         {
             int elementsPerChar = 4;
-            int sb = 0;
+            int charIndex = 0;
 
             for (int i = 0; i < colors.Count; i += elementsPerChar)
             {
-                Color charColor = Color.HSVToRGB(Mathf.PingPong(Time.realtimeSinceStartup * hueShiftSpeed + (sb * hueShiftWaveSize), 1f), 1f, 1f);
+                Color charColor = Color.HSVToRGB(Mathf.PingPong(Time.realtimeSinceStartup * hueShiftSpeed + (charIndex * hueShiftWaveSize), 1f), 1f, 1f);
                 for (int j = i; j < i + elementsPerChar; j++)
                 {
                     charColor.a = colors[j].a / 255f;
                     colors[j] = charColor;
                     
                 }
-                sb++;
+                charIndex++;
             }
         }
     }
