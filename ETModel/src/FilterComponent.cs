@@ -27,15 +27,15 @@ namespace ETModel
 			Dictionary<string, List<string>> dicFilterWord = new Dictionary<string, List<string>>();
 			foreach (var word in dic.Values)
 			{
-				List<string> key;
-				if (dicFilterWord.TryGetValue(word.FilterGroup, out key))
+				List<string> words;
+				if (dicFilterWord.TryGetValue(word.FilterGroup, out words))
 				{
-					key.Add(word.FilterWord);
+					words.Add(word.FilterWord);
 				}
 				else
 				{
-					key = new List<string>() { word.FilterWord };
-					dicFilterWord.Add(word.FilterGroup, key);
+					words = new List<string>() { word.FilterWord };
+					dicFilterWord.Add(word.FilterGroup, words);
 				}
 			}
 

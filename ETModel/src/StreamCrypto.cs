@@ -29,8 +29,8 @@ public static class CryptoEx
     public static string StreamEncrypt<T>(this T crypto, string normal) where T : struct, IStreamCrypto
     {
         byte[] data = Encoding.Default.GetBytes(normal);
-        byte[] tart = crypto.StreamEncrypt(data);
-        return Convert.ToBase64String(tart);
+        byte[] encrypted = crypto.StreamEncrypt(data);
+        return Convert.ToBase64String(encrypted);
     }
 
     public static string StreamDecrypt<T>(this T crypto, string _in) where T : struct, IStreamCrypto => Encoding.UTF8.GetString(crypto.StreamDecrypt(Convert.FromBase64String(_in)));
@@ -39,15 +39,15 @@ public static class CryptoEx
     public static string Encrypt<T>(this T       crypto, string normal) where T : struct, ICrypto
     {
         byte[] data = Encoding.Default.GetBytes(normal);
-        byte[] tart = crypto.Encrypt(data);
-        return Convert.ToBase64String(tart);
+        byte[] encrypted = crypto.Encrypt(data);
+        return Convert.ToBase64String(encrypted);
     }
 
     public static string Decrypt<T>(this T crypto, string security) where T : struct, ICrypto
     {
-        byte[] stack = Convert.FromBase64String(security);
-        byte[] tart  = crypto.Decrypt(stack);
-        return Encoding.UTF8.GetString(tart);
+        byte[] encrypted = Convert.FromBase64String(security);
+        byte[] decrypted = crypto.Decrypt(encrypted);
+        return Encoding.UTF8.GetString(decrypted);
     }
 }
 

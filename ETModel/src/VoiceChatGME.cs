@@ -789,9 +789,9 @@ namespace ETModel
             // The lambda captures this call's own completion source. OnUploadFileComplete finds it
             // by filepath, invokes it and then removes the entry, so a later upload of that path
             // is accepted again.
-            this.uploadCallBack[filePath] = (errorCode, str1, str2) =>
+            this.uploadCallBack[filePath] = (errorCode, path, id) =>
             {
-                tcs.SetResult(new RecordFileWithId { code = errorCode, filePath = str1, fileId = str2 });
+                tcs.SetResult(new RecordFileWithId { code = errorCode, filePath = path, fileId = id });
             };
 
             return await tcs.Task;
@@ -826,9 +826,9 @@ namespace ETModel
             ETTaskCompletionSource<RecordFileWithId> tcs = new ETTaskCompletionSource<RecordFileWithId>();
             // OnDownloadFileComplete matches on fileid and passes on the path the SDK reports,
             // which becomes filePath in the result.
-            this.downloadCallBack[fileID] = (errorCode, str1, str2) =>
+            this.downloadCallBack[fileID] = (errorCode, path, id) =>
             {
-                tcs.SetResult(new RecordFileWithId { code = errorCode, filePath = str1, fileId = str2 });
+                tcs.SetResult(new RecordFileWithId { code = errorCode, filePath = path, fileId = id });
             };
 
             return await tcs.Task;
@@ -899,9 +899,9 @@ namespace ETModel
             ETTaskCompletionSource<RecordText> tcs = new ETTaskCompletionSource<RecordText>();
             // OnSpeechToTextComplete passes (code, fileid, text), which is stored here as code,
             // fileId and result.
-            this.speechTextCallBack[fileID] = (errorCode, str1, str2) =>
+            this.speechTextCallBack[fileID] = (errorCode, id, text) =>
             {
-                tcs.SetResult(new RecordText { code = errorCode, fileId = str1, result = str2 });
+                tcs.SetResult(new RecordText { code = errorCode, fileId = id, result = text });
             };
 
             return await tcs.Task;
