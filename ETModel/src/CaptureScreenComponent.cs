@@ -281,7 +281,7 @@ namespace ETModel
 
                     posy += prevHeight;
 
-                    targetTexture.SetPixels32(posx, posy, (int)tex[i].width, tex[i].height, piecePixels); //关键代码  
+                    targetTexture.SetPixels32(posx, posy, tex[i].width, tex[i].height, piecePixels); //关键代码  
                 }
                 else if (tex.Length == 1) // 如果只有一张;
                 {
@@ -294,13 +294,13 @@ namespace ETModel
                             pixelList.Add(piecePixels[j]);
                     }
 
-                    targetTexture.SetPixels32(posx, posy, (int) tex[i].width, tex[i].height - overlapHeight, pixelList.ToArray());
+                    targetTexture.SetPixels32(posx, posy, tex[i].width, tex[i].height - overlapHeight, pixelList.ToArray());
                 }
                 else
                 {
                     // Writing only height - overlapHeight rows keeps the bottom rows of the last
                     // page and drops its top, which overlaps the previous page.
-                    targetTexture.SetPixels32(posx, posy, (int) tex[i].width, tex[i].height - overlapHeight, piecePixels); //关键代码  
+                    targetTexture.SetPixels32(posx, posy, tex[i].width, tex[i].height - overlapHeight, piecePixels); //关键代码  
                 }
             }
 

@@ -74,7 +74,7 @@ namespace ETModel
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                _androidActivity = (AndroidJavaObject)jc.GetStatic<AndroidJavaObject>("currentActivity");
+                _androidActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
             }
             _batteryLevel = Math.Max(SystemInfo.batteryLevel, 0);
             UpdateBattery().Coroutine();
@@ -624,7 +624,7 @@ namespace ETModel
             {
                 Debug.Log("跳转到安卓系统设置");
                 AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject jo = (AndroidJavaObject)jc.GetStatic<AndroidJavaObject>("currentActivity");
+                AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
                 jo.Call("EnterSetting");
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
@@ -648,8 +648,7 @@ namespace ETModel
                 _getDeviceInfoTsc = new ETTaskCompletionSource<DeviceInfo>();
                 DeviceInfo?.CallStatic("getAllDeviceInfoJson");
             }
-            var result = await _getDeviceInfoTsc.Task;
-            return result;
+            return await _getDeviceInfoTsc.Task;
         }
 
         public void OnGetDeviceInfo(string json)

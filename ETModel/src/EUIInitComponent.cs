@@ -23,8 +23,6 @@ namespace ETModel
         public async Task Init()
         {
             await Task.Yield();
-            
-            GRoot _inst = GRoot.inst;
 
             GameObject go = GameObject.Find("Stage Camera");
             if (go.GetComponent<UnityEngine.AudioListener>() == null)

@@ -51,8 +51,7 @@ namespace ETModel
             var view = CreateInstance();
             view.InitForDownload(size);
             GRoot.inst.AddChild(view);
-            bool state = await view.ConfirmAsync();
-            return state;
+            return await view.ConfirmAsync();
         }
 
         public static async ETTask<bool> ShowRetryAsync(string reason, string message)
@@ -60,8 +59,7 @@ namespace ETModel
             var view = CreateInstance();
             view.InitForRetry(reason, message);
             GRoot.inst.AddChild(view);
-            bool state = await view.ConfirmAsync();
-            return state;
+            return await view.ConfirmAsync();
         }
 
         private void Init()

@@ -51,7 +51,7 @@ namespace ETModel
 			_Instance = this;
 			//Read storage
 			EGameLanguage langKey = (EGameLanguage)PlayerPrefs.GetInt(LANGUAGE_STORAGE_KEY, 1);
-			int soundIndex = PlayerPrefs.GetInt(LANGUAGE_SOUNDEINDEX_KEY, (int)1);
+			int soundIndex = PlayerPrefs.GetInt(LANGUAGE_SOUNDEINDEX_KEY, 1);
 			SetGameLanguage(langKey);
 			SetSoundIndex(soundIndex);
 

@@ -87,7 +87,6 @@ namespace ETModel
 
         public async ETTask<GifClip> Load(string url, string token = "")
         {
-            string cachedUrl = url;
             GifClip cachedClip;
             if(_clips.TryGetValue(url, out cachedClip))
             {
@@ -117,7 +116,7 @@ namespace ETModel
                     cachedClip.loopCount = loopCount;
                     cachedClip.width = width;
                     cachedClip.height = height;
-                    _clips.Add(cachedUrl, cachedClip);
+                    _clips.Add(url, cachedClip);
                     // Stores the clip a second time under width, height and byte count joined as
                     // text, which is the key a caller can pass as token; for example a 64 by 32
                     // GIF of 1000 bytes gets "64321000".

@@ -147,8 +147,7 @@ namespace ETModel
 			SetGameRequestHeader();
 			this.Request.SendWebRequest();
 			await tcsText.Task;
-			_Ty ret = JsonHelper.FromJson<_Ty>(Request.downloadHandler.text);
-			return ret;
+			return JsonHelper.FromJson<_Ty>(Request.downloadHandler.text);
 		}
 
 		/// <summary>
@@ -221,8 +220,7 @@ namespace ETModel
 			this.SetGameRequestHeader();
 			this.Request.SendWebRequest();
 			await tcsText.Task;
-			_Ty ret = JsonHelper.FromJson<_Ty>(Request.downloadHandler.text);
-			return ret;
+			return JsonHelper.FromJson<_Ty>(Request.downloadHandler.text);
 		}
 
 		public void AddRequestHeader(string name, string value)
