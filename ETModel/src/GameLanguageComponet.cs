@@ -50,7 +50,7 @@ namespace ETModel
 			// Instance.
 			_Instance = this;
 			//Read storage
-			EGameLanguage langKey = (EGameLanguage)PlayerPrefs.GetInt(LANGUAGE_STORAGE_KEY, 1);
+			EGameLanguage langKey = (EGameLanguage)PlayerPrefs.GetInt(LANGUAGE_STORAGE_KEY, (int)EGameLanguage.def);
 			int soundIndex = PlayerPrefs.GetInt(LANGUAGE_SOUNDEINDEX_KEY, 1);
 			SetGameLanguage(langKey);
 			SetSoundIndex(soundIndex);

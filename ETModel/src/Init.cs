@@ -53,7 +53,7 @@ namespace ETModel
 
                 // The design size is 750x1334 matched by width, so on a 1500-pixel-wide screen the
                 // scale factor is 2.
-                FairyGUI.GRoot.inst.SetContentScaleFactor(750, 1334,
+                FairyGUI.GRoot.inst.SetContentScaleFactor(DesignerConst.ScreenResolutionWidth, DesignerConst.ScreenResolutionHeight,
                     UIContentScaler.ScreenMatchMode.MatchWidth);
 
                 // Dividing by the scale factor turns the status bar height into UI units: a height

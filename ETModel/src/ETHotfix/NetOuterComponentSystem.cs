@@ -1,7 +1,7 @@
 /*
  * ET event systems for NetOuterComponent. Both Awake variants initialise the component with its
- * Protocol and the value 4, one of them also with an address, and then install a Protobuf packer
- * and the outer message dispatcher. Load installs fresh instances of both again, and Update
+ * Protocol and a 4-byte size prefix, one of them also with an address, and then install a Protobuf
+ * packer and the outer message dispatcher. Load installs fresh instances of both again, and Update
  * forwards the per-frame tick.
  */
 using ETModel;
@@ -12,7 +12,7 @@ namespace ETHotfix
     {
         public override void Awake(NetOuterComponent self)
         {
-            self.Awake(self.Protocol, 4);
+            self.Awake(self.Protocol, Packet.PacketSizeLength4);
             self.MessagePacker = new ProtobufPacker();
             self.MessageDispatcher = new OuterMessageDispatcher();
         }
@@ -22,7 +22,7 @@ namespace ETHotfix
     {
         public override void Awake(NetOuterComponent self, string address)
         {
-            self.Awake(self.Protocol, address, 4);
+            self.Awake(self.Protocol, address, Packet.PacketSizeLength4);
             self.MessagePacker = new ProtobufPacker();
             self.MessageDispatcher = new OuterMessageDispatcher();
         }

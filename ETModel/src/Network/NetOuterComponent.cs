@@ -265,11 +265,11 @@ namespace ETModel
             byte[] packet = new byte[sizeLength + size];
             if (sizeLength == Packet.PacketSizeLength4)
             {
-                BitConverter.TryWriteBytes(new System.Span<byte>(packet, 0, 4), size);
+                BitConverter.TryWriteBytes(new System.Span<byte>(packet, 0, Packet.PacketSizeLength4), size);
             }
             else
             {
-                BitConverter.TryWriteBytes(new System.Span<byte>(packet, 0, 2), (ushort)size);
+                BitConverter.TryWriteBytes(new System.Span<byte>(packet, 0, Packet.PacketSizeLength2), (ushort)size);
             }
             BitConverter.TryWriteBytes(new System.Span<byte>(packet, sizeLength, 2), opcode);
             Array.Copy(body, 0, packet, sizeLength + Packet.MessageIndex, body.Length);
