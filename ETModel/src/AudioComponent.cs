@@ -244,15 +244,15 @@ namespace ETModel
         /// <returns></returns>
         public ETTask PlayEffectAsync(string name, float volume = 1f)
         {
-            var tsc = new ETTaskCompletionSource();
+            var tcs = new ETTaskCompletionSource();
             // The lambda becomes the session's end callback and completes the task when
             // AudioSession.DoEndAction runs. A 0 result means nothing was started, so the task
             // completes at once and awaiting it cannot hang.
-            if (this.PlayEffect(name, volume, false, () => { tsc.SetResult(); }) == 0L)
+            if (this.PlayEffect(name, volume, false, () => { tcs.SetResult(); }) == 0L)
             {
-                tsc.SetResult();
+                tcs.SetResult();
             }
-            return tsc.Task;
+            return tcs.Task;
         }
         #region BGM
         private AudioSession bgMusicAudioSession;

@@ -160,7 +160,7 @@ namespace ETModel
         /// </summary>
         /// <param name="target">截图对象</param>
         /// <param name="rect">截图区域</param>
-        public IEnumerator Capture(GObject target, RectInt rect, ETTaskCompletionSource<Texture2D> tsc)
+        public IEnumerator Capture(GObject target, RectInt rect, ETTaskCompletionSource<Texture2D> tcs)
         {
             // Waiting for the end of the frame lets rendering finish before pixels are read.
             yield return new WaitForEndOfFrame();
@@ -197,7 +197,7 @@ namespace ETModel
 
                 // The merged texture holds its own pixels, so the pieces can be destroyed after
                 // the result is set.
-                tsc.SetResult(texture);
+                tcs.SetResult(texture);
 
                 // 清理资源
                 foreach (var tex in texList)
@@ -209,7 +209,7 @@ namespace ETModel
             {
                 var texture = Capture(target, rect);
 
-                tsc.SetResult(texture);
+                tcs.SetResult(texture);
             }
         }
 
@@ -228,10 +228,10 @@ namespace ETModel
                 return null;
             }
 
-            var tsc = new ETTaskCompletionSource<Texture2D>();
-            CaptureScreenComponent.Inst.StartCoroutine(Capture(target, rect, tsc));
+            var tcs = new ETTaskCompletionSource<Texture2D>();
+            CaptureScreenComponent.Inst.StartCoroutine(Capture(target, rect, tcs));
 
-            return await tsc.Task;
+            return await tcs.Task;
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace ETModel
         /// Shared by every RequestGetAllDeviceInfo call made before the answer; OnGetDeviceInfo
         /// clears it before completing it.
         /// </summary>
-        private ETTaskCompletionSource<DeviceInfo> _getDeviceInfoTsc;
+        private ETTaskCompletionSource<DeviceInfo> _getDeviceInfoTcs;
 
         public void Awake()
         {
@@ -643,12 +643,12 @@ namespace ETModel
         {
             // The Java side is asked through the cached DeviceInfo class, and the answer arrives
             // later through OnGetDeviceInfo.
-            if (_getDeviceInfoTsc == null)
+            if (_getDeviceInfoTcs == null)
             {
-                _getDeviceInfoTsc = new ETTaskCompletionSource<DeviceInfo>();
+                _getDeviceInfoTcs = new ETTaskCompletionSource<DeviceInfo>();
                 DeviceInfo?.CallStatic("getAllDeviceInfoJson");
             }
-            return await _getDeviceInfoTsc.Task;
+            return await _getDeviceInfoTcs.Task;
         }
 
         public void OnGetDeviceInfo(string json)
@@ -657,8 +657,8 @@ namespace ETModel
             // The JSON is parsed before completion, so the waiter receives a DeviceInfo object
             // rather than the raw string.
             var d = JsonHelper.FromJson<DeviceInfo>(json);
-            var tcs = _getDeviceInfoTsc;
-            _getDeviceInfoTsc = null;
+            var tcs = _getDeviceInfoTcs;
+            _getDeviceInfoTcs = null;
             tcs?.SetResult(d);
         }
     }

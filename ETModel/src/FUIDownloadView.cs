@@ -25,7 +25,7 @@ namespace ETModel
         /// This is assigned in ConfirmAsync, which the Show methods call right after AddChild, so
         /// it exists before any button can be clicked.
         /// </summary>
-        private ETTaskCompletionSource<bool> _tsc;
+        private ETTaskCompletionSource<bool> _tcs;
 
         public static FUIDownloadView CreateInstance()
         {
@@ -78,7 +78,7 @@ namespace ETModel
             ui_btnCancel.onClick.Set(() =>
             {
                 this.Dispose();
-                _tsc.SetResult(false);
+                _tcs.SetResult(false);
 
                 ETModel.Game.QuitGame();
             });
@@ -86,7 +86,7 @@ namespace ETModel
             ui_btnConfirm.onClick.Set(() =>
             {
                 this.Dispose();
-                _tsc.SetResult(true);
+                _tcs.SetResult(true);
             });
 
             // The byte count is formatted as readable text and placed in the label's {size}
@@ -104,7 +104,7 @@ namespace ETModel
             ui_btnRetry.onClick.Set(() =>
             {
                 this.Dispose();
-                _tsc.SetResult(true);
+                _tcs.SetResult(true);
             });
 
             // With no reason, the label keeps its designed text and the message is dropped,
@@ -121,8 +121,8 @@ namespace ETModel
 
         private async ETTask<bool> ConfirmAsync()
         {
-            this._tsc = new ETTaskCompletionSource<bool>();
-            return await this._tsc.Task;
+            this._tcs = new ETTaskCompletionSource<bool>();
+            return await this._tcs.Task;
         }
     }
 }

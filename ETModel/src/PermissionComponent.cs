@@ -86,19 +86,19 @@ namespace ETModel
             //同时发起2个权限请求，第一个弹窗没处理完，第二次申请的权限，会给出拒绝的结果返回
             //统一处理：在顺序队列中，处理发起权限请求，最后给队列中的每个发起者返回相同的结果
             //REQUEST时就阻塞后续功能执行，直到询问弹窗处理完毕
-            ETTaskCompletionSource<PermissionStatus> tsc = new ETTaskCompletionSource<PermissionStatus>();
+            ETTaskCompletionSource<PermissionStatus> tcs = new ETTaskCompletionSource<PermissionStatus>();
 
             //如果已经发起权限请求，则此方法只是加入等待完成列表，不发真正发起权限请求
             if (this._permissionWaitTaskSources.TryGetValue(permission, out var waitlist))
             {
                 // A second concurrent caller does not send another system request; it gets the
                 // same result as the first.
-                waitlist.Add(tsc);
-                return await tsc.Task;
+                waitlist.Add(tcs);
+                return await tcs.Task;
             }
 
             //进行真正的权限申请
-            this._permissionWaitTaskSources.Add(permission, new List<ETTaskCompletionSource<PermissionStatus>>() { tsc });
+            this._permissionWaitTaskSources.Add(permission, new List<ETTaskCompletionSource<PermissionStatus>>() { tcs });
             var callbacks = new PermissionCallbacks();
             callbacks.PermissionGranted += (s) => {
                 Log.Info("授权成功" + s);
@@ -114,7 +114,7 @@ namespace ETModel
             };
             Permission.RequestUserPermission(PermissionStringAndroid(permission), callbacks);
 
-            return await tsc.Task;
+            return await tcs.Task;
         }
 
         //从状态结果获取权限结果, 回调给等待列表

@@ -84,16 +84,16 @@ namespace FairyGUI
         /// </summary>
         public static ETTask PlayAsync(this GLoader3D self, string animationName)
         {
-            var tsc = new ETTaskCompletionSource();
-            self.Play(animationName, false, () => { tsc.SetResult(); });
-            return tsc.Task;
+            var tcs = new ETTaskCompletionSource();
+            self.Play(animationName, false, () => { tcs.SetResult(); });
+            return tcs.Task;
         }
 
         public static ETTask PlayAsync(this GLoader3D self, string animationName, int index)
         {
-            var tsc = new ETTaskCompletionSource();
-            self.Play(animationName, false, index, () => { tsc.SetResult(); });
-            return tsc.Task;
+            var tcs = new ETTaskCompletionSource();
+            self.Play(animationName, false, index, () => { tcs.SetResult(); });
+            return tcs.Task;
         }
 
         public static void PlaySeq(this GLoader3D self, string[] animationNames, bool loopLast, int index, PlayCompleteCallback completeCallback = null)
@@ -160,16 +160,16 @@ namespace FairyGUI
 
         public static ETTask PlaySeqAsync(this GLoader3D self, string[] animationNames)
         {
-            var tsc = new ETTaskCompletionSource();
-            self.PlaySeq(animationNames, false, () => { tsc.SetResult(); });
-            return tsc.Task;
+            var tcs = new ETTaskCompletionSource();
+            self.PlaySeq(animationNames, false, () => { tcs.SetResult(); });
+            return tcs.Task;
         }
 
         public static ETTask PlaySeqAsync(this GLoader3D self, string[] animationNames, int index)
         {
-            var tsc = new ETTaskCompletionSource();
-            self.PlaySeq(animationNames, false, index, () => { tsc.SetResult(); });
-            return tsc.Task;
+            var tcs = new ETTaskCompletionSource();
+            self.PlaySeq(animationNames, false, index, () => { tcs.SetResult(); });
+            return tcs.Task;
         }
 
         public static bool IsPlaying(this GLoader3D self)
