@@ -22,8 +22,8 @@ namespace ETModel
 
 		public void Load()
 		{
-			word_2filterwordConfig dict = Game.Scene.GetComponent<ConfigComponent>().Get<word_2filterwordConfig>(1);
-			Dictionary<int, word_2filterword> dic = dict.GetAll();
+			word_2filterwordConfig config = Game.Scene.GetComponent<ConfigComponent>().Get<word_2filterwordConfig>(1);
+			Dictionary<int, word_2filterword> dic = config.GetAll();
 			Dictionary<string, List<string>> dicFilterWord = new Dictionary<string, List<string>>();
 			foreach (var word in dic.Values)
 			{

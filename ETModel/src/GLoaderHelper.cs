@@ -50,8 +50,8 @@ namespace ETModel
 		/// </summary>
 		public System.Action<GLoader, Texture> onLoadSuccessCB;
 
-		private const string HTTP_PERFIX = "http://";
-		private const string HTTPS_PERFIX = "https://";
+		private const string HTTP_PREFIX = "http://";
+		private const string HTTPS_PREFIX = "https://";
 
 		/// <summary>
 		/// Empty and http or https urls pass through unchanged. Otherwise, with a non-default
@@ -65,8 +65,8 @@ namespace ETModel
 				return realUrl = sUrl;
 			}
 
-			if (sUrl.StartsWith(HTTP_PERFIX)
-			    || sUrl.StartsWith(HTTPS_PERFIX))
+			if (sUrl.StartsWith(HTTP_PREFIX)
+			    || sUrl.StartsWith(HTTPS_PREFIX))
 			{
 				return realUrl = sUrl;
 			}

@@ -146,8 +146,8 @@ public class LogToUnityConsole : MonoBehaviour
         if(UnityEngine.Application.GetStackTraceLogType(info.uLogType) == StackTraceLogType.None)
             return;
         string type;//日志名
-        if (propertys is ILogPropertys logPropertys2)
-            type = logPropertys2.GetType().FullName;
+        if (propertys is ILogPropertys logPropertys)
+            type = logPropertys.GetType().FullName;
         else
             type = propertys?.GetType().FullName;
         if (info.ignoreTest && Ignore(type))
@@ -267,9 +267,9 @@ public class LogToUnityConsole : MonoBehaviour
                 formatStr = Inst.logFormat34Separator + formatStr;
             }
 
-            var info2 = GetStackTraceInfo(messageBuilder, ex);
-            if(info2.file != null)
-                result = info2;
+            var traceInfo = GetStackTraceInfo(messageBuilder, ex);
+            if(traceInfo.file != null)
+                result = traceInfo;
         }
 
         if (!string.IsNullOrWhiteSpace(propertysStr)) messageBuilder.AppendFormat(Inst.logFormat5, propertysStr);
@@ -351,23 +351,23 @@ public class LogToUnityConsole : MonoBehaviour
                 stackTraceBuilder.Append(") ");
             }
             
-            string file1 = frame.GetFileName();
+            string frameFile = frame.GetFileName();
             // Backslashes become slashes and the part before /Assets/, matched without regard to
             // case, is dropped, so C:\p\Assets\A.cs prints as Assets/A.cs.
-            if (!string.IsNullOrEmpty(file1) && !file1.ToLower().Equals("unknown"))
+            if (!string.IsNullOrEmpty(frameFile) && !frameFile.ToLower().Equals("unknown"))
             {
-                file1 = file1.Replace(@"\", "/");
-                int index1 = file1.ToLower().IndexOf("/assets/");
-                if (index1 < 0)
-                    index1 = file1.ToLower().IndexOf("assets/");
-                if (index1 > 0)
-                    file1 = file1.Substring(index1 + 1);
-                stackTraceBuilder.AppendFormat("(at {0}:{1})", file1, frame.GetFileLineNumber());
+                frameFile = frameFile.Replace(@"\", "/");
+                int assetsIndex = frameFile.ToLower().IndexOf("/assets/");
+                if (assetsIndex < 0)
+                    assetsIndex = frameFile.ToLower().IndexOf("assets/");
+                if (assetsIndex > 0)
+                    frameFile = frameFile.Substring(assetsIndex + 1);
+                stackTraceBuilder.AppendFormat("(at {0}:{1})", frameFile, frame.GetFileLineNumber());
             }
 
             if (fileName == null)
             {
-                fileName = file1;
+                fileName = frameFile;
                 lineNum  = frame.GetFileLineNumber();
             }
 
